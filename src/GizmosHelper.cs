@@ -1,0 +1,114 @@
+using UnityEngine;
+using System.Diagnostics;
+
+public class GizmosHelper{
+
+    #region Public Functions
+
+    private static Color _color;
+
+    public static Color color {
+        get {
+            return _color;
+        }
+        set {
+            _color = value;
+            Gizmos.color = _color;
+        }
+    }
+
+    public static Matrix4x4 matrix {
+        get {
+            return Gizmos.matrix;
+        }
+        set {
+            Gizmos.matrix = value;
+        }
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawCube(Vector3 center, Vector3 size)
+    {
+		Gizmos.DrawCube(center, size);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawFrustum(Vector3 center, float fov, float maxRange, float minRange, float aspect)
+    {
+        Gizmos.DrawFrustum( center,  fov,  maxRange,  minRange,  aspect);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawGUITexture(Rect screenRect, Texture texture)
+    {
+        Gizmos.DrawGUITexture(screenRect, texture);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawGUITexture( Rect screenRect, Texture texture, Material mat)
+    {
+        Gizmos.DrawGUITexture( screenRect,  texture,  mat);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawGUITexture( Rect screenRect, Texture texture, int leftBorder, int rightBorder, int topBorder, int bottomBorder)
+    {
+        Gizmos.DrawGUITexture( screenRect,  texture,  leftBorder,  rightBorder,  topBorder,  bottomBorder);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawGUITexture( Rect screenRect, Texture texture, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Material mat)
+    {
+        Gizmos.DrawGUITexture( screenRect,  texture,  leftBorder,  rightBorder,  topBorder,  bottomBorder,  mat);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawIcon( Vector3 center, string name)
+    {
+        Gizmos.DrawIcon( center,  name);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawIcon( Vector3 center, string name, bool allowScaling)
+    {
+        Gizmos.DrawIcon( center,  name,  allowScaling);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawLine(Vector3 from, Vector3 to)
+    {
+        Gizmos.DrawLine( from,  to);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawRay(Ray r)
+    {
+        Gizmos.DrawRay( r);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawRay(Vector3 from, Vector3 direction)
+    {
+        Gizmos.DrawRay( from,  direction);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawSphere(Vector3 center, float radius)
+    {
+        Gizmos.DrawSphere( center,  radius);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawWireCube(Vector3 center, Vector3 size)
+    {
+        Gizmos.DrawWireCube( center,  size);
+    }
+
+    [Conditional("UNITY_EDITOR")]
+    static public void DrawWireSphere(Vector3 center, float radius)
+    {
+        Gizmos.DrawWireSphere( center,  radius);
+    }
+                
+    #endregion
+}

@@ -1,0 +1,56 @@
+using System;
+
+namespace SocketCommon {
+	/// <summary>
+	/// Asks to join a room; its field layout is the same as RoomCreate_Req, only the command code
+	/// differs.
+	/// </summary>
+	public class RoomJoin_Req : PacketBase {
+		public long UserOID;
+		public String RoomKey;
+
+        public RoomJoin_Req() {
+
+        }
+
+        public RoomJoin_Req(StateObject _so, byte[] _buffer, int _readsize)
+            : base(_so, _buffer, _readsize) {
+
+        }
+
+        /// <summary>
+        /// The values are assigned before ConvertClassToByte, which packs UserOID and then RoomKey.
+        /// </summary>
+        public void MakeRoomJoin_Req(long _useroid, String _roomkey) {
+
+            InitPackingPacket((int)PacketCommonCode.CS_RoomJoin_Req, 0, 4);
+
+            UserOID = _useroid;
+			RoomKey = _roomkey;
+            ConvertClassToByte();
+        }
+
+        override protected byte[] ConvertClassToByte() {
+			FGSocketBuffer sendbuffer = rawPacket.GetBuffer();
+			sendbuffer.PackToBuffer(UserOID);
+			sendbuffer.PackToBuffer(RoomKey);
+			sendbuffer.PackHeaderToBuffer(this);
+            return sendbuffer;
+        }
+
+        /// <summary>
+        /// The read order must match the pack order: header, then UserOID, then RoomKey.
+        /// </summary>
+        override protected void ConvertByteToClass(byte[] readbuffer, int readsize)
+        {
+
+            PreConvertByteToClassBase(readbuffer, readsize);
+            FGSocketBuffer fb = rawPacket.GetBuffer();
+
+            int recvcmd = 0;
+            fb.ExtractHeaderFromBuffer(this, ref recvcmd);
+			fb.ExtractFromBuffer(ref UserOID);
+			fb.ExtractFromBuffer(ref RoomKey);
+		}
+    }
+}
