@@ -1,12 +1,10 @@
 using System;
 using UnityEngine;
-using GameBase;
 
 using Newtonsoft;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
-using PBE;
 
 
 // 스테이지 클리어 등급 정보

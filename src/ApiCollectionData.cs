@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
 
-using GameBase;
 
 
 /// <summary>

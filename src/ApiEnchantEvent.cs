@@ -2,13 +2,11 @@ using System;
 
 using UnityEngine;
 
-using GameBase;
 
 using Newtonsoft;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
-using PBE;
 
 
 

@@ -1,12 +1,10 @@
 using System;
 using UnityEngine;
-using GameBase;
 
 using Newtonsoft;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
-using PBE;
 
 
 

@@ -1,11 +1,9 @@
 using UnityEngine;
-using GameBase;
 
 using Newtonsoft;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
-using PBE;
 
 
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GameBase;
 
 
 
@@ -9,7 +8,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
 
-using PBE;
 
 
 // 가차 이벤트 정보

@@ -3,8 +3,6 @@ using Newtonsoft;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
-using GameBase;
-using PBE;
 using System.Runtime.Serialization;
 using System.Runtime;
 

@@ -213,7 +213,7 @@ public class ApiManager : Singleton<ApiManager> {
     {
         ApiManager.serverType = ServerType.RealServer;
         
-        FGSERVERURL = "https://game-api.example/json_protocol.aspx";
+        FGSERVERURL = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://game-api.example/json_protocol.aspx";
         HELPSERVERHOST = "https://support.example";
     }
 

@@ -1,7 +1,5 @@
 using System;
-using GameBase;
 using Newtonsoft.Json;
-using PBE;
 
 // 우편함 데이터
 [Serializable]

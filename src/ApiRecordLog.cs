@@ -1,6 +1,5 @@
 using System;
 
-using GameBase;
 using Newtonsoft.Json;
 
 

@@ -3,8 +3,6 @@ using UnityEngine;
 
 using Newtonsoft.Json;
 
-using GameBase;
-using PBE;
 
 // 리소스 로딩을 위한 챕터 정보
 [Serializable]

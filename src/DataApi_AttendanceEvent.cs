@@ -5,8 +5,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
 
-using PBE;
-using GameBase;
 
 // 프로모션 출석 이벤트 정보
 [Serializable]

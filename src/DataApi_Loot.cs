@@ -6,8 +6,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
 
-using GameBase;
-using PBE;
 
 
 // 라운드 유닛 소환 정보

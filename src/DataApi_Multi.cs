@@ -1,7 +1,5 @@
 using System;
-using GameBase;
 using Newtonsoft.Json;
-using PBE;
 
 // 멀티게임 서버 입장을 위한 키
 [Serializable]

@@ -1,12 +1,10 @@
 using System;
 
-using GameBase;
 
 using Newtonsoft;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
-using PBE;
 
 
 [Serializable]

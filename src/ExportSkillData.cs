@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using ExitGames.Client.Photon.LoadBalancing;
-using VELRALIX.Common.CharacterLibrary;
 using VELRALIX.Game;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -2,13 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using FullSerializer;
 
-using FG.Game;
-using FG.Log;
-using FG.TableDatas;
 
-using SampleClassLibrary;
 
 public partial class GameManager : StateMachineBase
 {

@@ -2,22 +2,10 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BansheeGz.BGSpline.Curve;
-using BansheeGz.BGSpline.Components;
-using UIFramework;
-using ExtensionMethods;
 using System;
-using HutongGames.PlayMaker;
-using BestHTTP;
-using BestHTTP.WebSocket;
-using ProtoBuf;
-using VELRALIX.Core.Socket.Messages;
-using VELRALIX.Core.Socket;
-using VELRALIX.CommonLibrary;
 using CodeStage.AntiCheat.ObscuredTypes;
 using VELRALIX.Game;
 using System.Linq.Expressions;
-using VELRALIX.Core.Utility;
 
 public partial class GameManager : StateMachineBase
 {

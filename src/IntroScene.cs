@@ -657,7 +657,7 @@ public class IntroScene : StateMachineBase
                 }
                 if (result.isApiError)
                 {
-                    apiManager.ShowApiErrorPopup(result);
+                    apiManager.ShowApiErrorPopup(result, null);
                     return;
                 }
 
@@ -832,7 +832,7 @@ public class IntroScene : StateMachineBase
 						}
 						if (result.isApiError)
 						{
-							apiManager.ShowApiErrorPopup(result);
+							apiManager.ShowApiErrorPopup(result, null);
 							return;
 						}
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ClientCommon;
 using UnityEngine;
 
 /// 로딩

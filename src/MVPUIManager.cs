@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SampleClassLibrary;
 using System.Linq;
 using System.Collections.Generic;
 using Holoville.HOTween;
@@ -942,7 +941,7 @@ public class MVPUIManager : StateMachineBase {
                     Singleton<ApiManager>.Instance.ShowProgress = false;
                     if (result.isApiError)
                     {
-                        Singleton<ApiManager>.Instance.ShowApiErrorPopup(result);
+                        Singleton<ApiManager>.Instance.ShowApiErrorPopup(result, null);
                         return;
                     }
                     else if (result.isHttpStatusError)
@@ -1075,7 +1074,7 @@ public class MVPUIManager : StateMachineBase {
                 StartCoroutine(Singleton<ApiManager>.Instance.ApiSetFriendRequest(friendCharacter.UserUnit.user_oid, new VoidHttpResult(result => {
                     Singleton<ApiManager>.Instance.ShowProgress = false;
                     if (result.isApiError) {
-                        Singleton<ApiManager>.Instance.ShowApiErrorPopup(result);
+                        Singleton<ApiManager>.Instance.ShowApiErrorPopup(result, null);
                         return;
                     }
                     if (result.isHttpStatusError) {

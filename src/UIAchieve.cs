@@ -368,7 +368,7 @@ public class UIAchieve : UIGNBLayer
 
                             if (result.isApiError)
                             {
-                                aimanager.ShowApiErrorPopup(result);
+                                aimanager.ShowApiErrorPopup(result, null);
                             }
 
                             if (result.isSuccess)
@@ -427,7 +427,7 @@ public class UIAchieve : UIGNBLayer
 
             if (result.isApiError)
             {
-                apimanager.ShowApiErrorPopup(result);
+                apimanager.ShowApiErrorPopup(result, null);
                 // Returns early on API error, so nothing is reloaded or removed.
                 return;
             }
@@ -494,7 +494,7 @@ public class UIAchieve : UIGNBLayer
 
                             if (result.isApiError)
                             {
-                                aimanager.ShowApiErrorPopup(result);
+                                aimanager.ShowApiErrorPopup(result, null);
                             }
 
                             if (result.isSuccess)
@@ -547,7 +547,7 @@ public class UIAchieve : UIGNBLayer
             {
                 // Unlike the daily claim there is no return here, so success handling still runs
                 // if a result carries both flags.
-                apimanager.ShowApiErrorPopup(result);
+                apimanager.ShowApiErrorPopup(result, null);
             }
 
             if (result.isSuccess)

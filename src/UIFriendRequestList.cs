@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using AppBackendAPI;
 
 /// <summary>
 /// Screen listing incoming friend requests, with accept or decline per request and a decline-all
@@ -180,7 +179,7 @@ public class UIFriendRequestList : UIGNBLayer
 						}
 						if (result.isApiError)
 						{
-							apimanager.ShowApiErrorPopup(result);
+							apimanager.ShowApiErrorPopup(result, null);
 							return;
 						}
 						if (result.isSuccess)
@@ -202,7 +201,7 @@ public class UIFriendRequestList : UIGNBLayer
 						}
 						if (result.isApiError)
 						{
-							apimanager.ShowApiErrorPopup(result);
+							apimanager.ShowApiErrorPopup(result, null);
 							return;
 						}
 						if (result.isSuccess)

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using AppBackendAPI;
 
 /// <summary>
 /// Screen that finds a player by numeric ID, shows their card and sends them a friend request.
@@ -215,7 +214,7 @@ public class UIFriendSearch : UIGNBLayer
 			}
 			if (result.isApiError)
 			{
-				Singleton<ApiManager>.Instance.ShowApiErrorPopup(result);
+				Singleton<ApiManager>.Instance.ShowApiErrorPopup(result, null);
 				return;
 			}
 			if (result.isSuccess)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using AppBackendAPI;
 
 /// <summary>
 /// Friends hub: new-friend and new-request badges, an event banner and buttons to the four friends
@@ -154,7 +153,7 @@ public class UIGNBFriend : UIGNBLayer
 			}
 			else if (result.isApiError)
 			{
-				apiManager.ShowApiErrorPopup(result);
+				apiManager.ShowApiErrorPopup(result, null);
 			}
 
 		}));

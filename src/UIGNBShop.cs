@@ -213,7 +213,7 @@ public class UIGNBShop : UIGNBLayer
 			
 			if( result.isApiError )
 			{
-				apiManager.ShowApiErrorPopup( result );
+				apiManager.ShowApiErrorPopup(result, null);
 				return;
 			}
 				
@@ -246,7 +246,7 @@ public class UIGNBShop : UIGNBLayer
 			
 			if( result.isApiError )
 			{
-				apiManager.ShowApiErrorPopup( result);
+				apiManager.ShowApiErrorPopup(result, null);
 				return;
 			}
 			

@@ -2,9 +2,7 @@ using System;
 
 using UnityEngine;
 
-using Bacon;
 
-using SampleClassLibrary;
 
 /// <summary>
 /// Unit.

@@ -273,7 +273,7 @@ public class UIMenuUserInfo : UIGNBLayer
                         if (result.isApiError)
                         {
                             greetings.value = (string)Singleton<AppManager>.Instance.userInfo.todaycomment;
-                            Singleton<ApiManager>.Instance.ShowApiErrorPopup(result);
+                            Singleton<ApiManager>.Instance.ShowApiErrorPopup(result, null);
                             return;
                         }
                     }));
@@ -344,7 +344,7 @@ public class UIMenuUserInfo : UIGNBLayer
                             return;
                         if (result.isApiError)
                         {
-                            Singleton<ApiManager>.Instance.ShowApiErrorPopup(result);
+                            Singleton<ApiManager>.Instance.ShowApiErrorPopup(result, null);
                             return;
                         }
                         // The new name is read back from userInfo, so this relies on

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SimpleJSON;
 
 /// <summary>
 /// Main mini-novel screen: a fixed row of recently viewed stories above a grid of team covers.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
-using Shared.TileTouch;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 

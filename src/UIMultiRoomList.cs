@@ -94,7 +94,7 @@ public class UIMultiRoomList : UIGNBLayer
             // An HTTP error falls through both checks and leaves the list as it was.
             if (result.isApiError)
             {
-                apiManager.ShowApiErrorPopup(result);
+                apiManager.ShowApiErrorPopup(result, null);
                 return;
             }
 
@@ -153,7 +153,7 @@ public class UIMultiRoomList : UIGNBLayer
 
             if (result.isApiError)
             {
-                apiManager.ShowApiErrorPopup(result);
+                apiManager.ShowApiErrorPopup(result, null);
                 return;
             }
 

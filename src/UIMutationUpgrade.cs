@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using FG.Common.NGUI;
 
 /// <summary>
 /// Mutation screen: shows the material characters and coin cost for one base-to-mutation pair,

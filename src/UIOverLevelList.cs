@@ -1,5 +1,4 @@
 using UnityEngine;
-using FG.Common.NGUI;
 
 /// <summary>
 /// Unit list that shows only units able to be over-levelled and opens the over-level screen for the

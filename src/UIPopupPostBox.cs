@@ -258,7 +258,7 @@ public class UIPopupPostBox : UIPopupBase
 					apiManager.ShowProgress = false;
 					if( result.isApiError )
 					{
-						apiManager.ShowApiErrorPopup( result );
+						apiManager.ShowApiErrorPopup(result, null);
 						return;
 					}
 
@@ -293,7 +293,7 @@ public class UIPopupPostBox : UIPopupBase
 				apiManager.ShowProgress = false;
 				if( result.isApiError )
 				{
-					apiManager.ShowApiErrorPopup( result );
+					apiManager.ShowApiErrorPopup(result, null);
 					return;
 				}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SimpleJson;
 
 public class UIPopupUnitEvolutionIllust : UIPopupBase 
 {

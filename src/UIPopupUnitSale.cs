@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleJson;
 using System.Linq;
 
 public class UIPopupUnitSale : UIPopupBase {
@@ -135,7 +134,7 @@ public class UIPopupUnitSale : UIPopupBase {
                 api.ShowProgress = false;
                 if (result.isApiError)
                 {
-                    api.ShowApiErrorPopup(result);
+                    api.ShowApiErrorPopup(result, null);
                     return;
                 }
                 if (!result.isSuccess)

@@ -410,7 +410,7 @@ public class UIShopCrystal : UIGNBLayer
 				
 				if( result.isApiError )
 				{
-					apiManager.ShowApiErrorPopup( result);
+					apiManager.ShowApiErrorPopup(result, null);
 				}
 				return;
 			}

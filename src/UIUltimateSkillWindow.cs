@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Holoville.HOTween;
 using System;
-using Shared;
 
 /// <summary>
 /// Panel showing one unit's ultimate skill; labels are looked up by child name under "Container" in

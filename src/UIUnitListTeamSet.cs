@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using SimpleJSON;
 
 /// <summary>
 /// Screen for picking the unit that goes into one slot of the current battle team. It hands its

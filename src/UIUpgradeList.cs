@@ -1,7 +1,5 @@
 using UnityEngine;
-using mcsn;
 
-using SampleClassLibrary;
 
 public class UIUpgradeList : UIUnitList
 {

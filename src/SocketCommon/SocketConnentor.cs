@@ -2,7 +2,6 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices; //Marshal
 
 #if UNITY_EDITOR || UNITY_IOS || UNITY_ANDROID
-using Ionic.Zlib;
 #endif
 
 using System.Security.Cryptography;
