@@ -727,7 +727,7 @@ public class AppManager : Singleton<AppManager>
 			
 			if(itemConfig.atype == AchieveConfig.AchieveType.Tutorial)
 			{
-				if(userInfo.tutorial_level == ApiUserInfo.TutorialLevel.Complete)
+				if(userInfo.tutorial_level == (int)TutorialManager.TutorialMode.MainSceneMode)
 					googleUserData.SetAchieveItem(itemConfig.achieve_id);
 			}
 			else if(itemConfig.atype == AchieveConfig.AchieveType.StageClear)
@@ -1037,7 +1037,7 @@ public class AppManager : Singleton<AppManager>
 			dataManager.multiRoomSetting.SetFlatformUid(platformUID);
 			dataManager.multiRoomSetting.SetFlatformType(platformType);
 			
-			if(dataManager.multiRoomSetting.platform_type != PlatformType.None 
+			if(dataManager.multiRoomSetting.platform_type != GamePlatform.None 
 			   && dataManager.multiRoomSetting.platform_uid > 0)
 			{
 				UIGlobalNavigation navigation = UIGlobalNavigation.Instance;
@@ -1232,7 +1232,7 @@ public class AppManager : Singleton<AppManager>
 	}
 	#endregion
 
-	public static void WebViewNotice(string notice_id, Action onWebViewClose)
+	public static void WebViewNotice(string notice_id = null, Action onWebViewClose = null)
 	{
 		UIPopupNotice popup = UIPopupNotice.Push() as UIPopupNotice;
 		popup.notice_id = notice_id;

@@ -16,7 +16,9 @@ public delegate void PopupMessage(UIPopupBase popupBase);
 public enum UnitSortBy
 {
 	OrderBy,
-	OrderByDescending
+	OrderByDescending,
+	Ascending = OrderBy,
+	ASC = OrderBy,
 }
 
 public enum UnitSortMode
@@ -130,6 +132,7 @@ public enum UIPopupMsg
 	Ok,
 	Cancel,
 	Custom,
+	OK = Ok,
 }
 
 public enum UIPopupPrefab
@@ -152,8 +155,8 @@ public enum UIPopupTween		// 팝업의 연출 타입
 public enum SkillSecondaryEffect
 {
 	/// <summary>
-	/// Implicit values run from NONE 0 to MOVE_DOWN 10. Inserting a member shifts every value after
-	/// it.
+	/// Implicit values run from NONE 0 to CP_RECOVERY 11. Inserting a member shifts every value
+	/// after it.
 	/// </summary>
 	NONE = 0,	
 	HP_RECOVERY,
@@ -166,6 +169,7 @@ public enum SkillSecondaryEffect
     ATTACK_DOWN,
     MOVE_UP,
     MOVE_DOWN,
+    CP_RECOVERY,
 };
 
 /// <summary>
@@ -463,6 +467,7 @@ public enum PushPlatformType : byte
 
 public enum NativeMessageType
 {
+	connect					= 0,        // a message not in the type|param1|param2|data form
 	PushToken				= 100,      // pushToken
 	GoogleAcountSign		= 110,      // google 계정연동
 	GoogleAchievement		= 111,      // google achievement

@@ -194,7 +194,7 @@ public abstract class Entity : MonoBehaviour, IAnimatorControl, IGameSave
 	#endregion
 	
 	// Etc
-	[SerializeField] protected GameMeterData radiusData = null;
+	[SerializeField] protected GameMeterData radiusData;
 	public float Radius
 	{
 		get {

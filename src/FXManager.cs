@@ -75,8 +75,8 @@ public class FXManager : Singleton<FXManager>
 
     public void Clear()
     {
-        // Does nothing while applicationIsQuitting is set.
-        if (applicationIsQuitting) return;
+        // Does nothing while the application is quitting.
+        if (IsApplicationQuitting) return;
 
         // Walks the children from the last index. Only objects under this transform are destroyed,
         // but both lists are emptied in full.

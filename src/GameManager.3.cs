@@ -329,6 +329,9 @@ public partial class GameManager : StateMachineBase
 		}
 	}
 
+	// The pause popup while it is open.
+	private UIPopupBase popupPause;
+
 	public bool IsTouchUITop
 	{
 		// 탑 UI가 아닌 나머지 UI
@@ -361,7 +364,7 @@ public partial class GameManager : StateMachineBase
 		uiPopupUnitDetail.gameObject.SetActive(true);
 		// The popup is switched on briefly so its button type can be set, then switched off again.
 		// The setter may rely on the popup being active.
-		uiPopupUnitDetail.SetButtonType(VELRALIX.Common.NGUI.UIPopupButtonType.None);
+		uiPopupUnitDetail.SetButtonType(UIPopupButtonType.None);
 		uiPopupUnitDetail.gameObject.SetActive(false);
 
 		// 유저 상태 초기화  
@@ -410,6 +413,12 @@ public partial class GameManager : StateMachineBase
 		{
 			uiEmojiControl.OnChangeGameState();
 		}
+	}
+
+	// 다른 유저의 이모지 표시
+	private void ShowUIEmojiMessage(long userOid, int emojiId)
+	{
+		uiEmojiControl.ShowEmojiMessage(userOid, emojiId);
 	}
 
 	// touch관련
@@ -604,6 +613,20 @@ public partial class GameManager : StateMachineBase
 		}
 
 		yield return null;
+	}
+
+	// 초상화를 누르고 있는 동안 유닛 상세 표시
+	private void ShowUnitDetail(Unit unit)
+	{
+		// Activated before the character is set, because the popup's setter needs what its Awake
+		// finds.
+		uiPopupUnitDetail.gameObject.SetActive(true);
+		uiPopupUnitDetail.userCharacter = unit.userCharacter;
+	}
+
+	private void HideUnitDetail()
+	{
+		uiPopupUnitDetail.gameObject.SetActive(false);
 	}
 
 	//스킬창의 취소버튼 클릭
@@ -813,6 +836,59 @@ public partial class GameManager : StateMachineBase
 		yield return new WaitForSeconds(0.1f);
 	}
 
+	// Plays a UI animation to its end; a turn banner is hidden again, a stage result stays.
+	private IEnumerator ShowUIAni(GameObject go, bool hideAtEnd)
+	{
+		go.SetActive(true);
+		yield return StartCoroutine(WaitForAnimationEnd(go));
+		if (hideAtEnd)
+		{
+			go.SetActive(false);
+		}
+	}
+
+	//보스 경고
+	private IEnumerator ShowUIAniBossWarning()
+	{
+		yield return StartCoroutine(ShowUIAni(uiData.uiWarningBoss, true));
+	}
+
+	//유저 턴
+	private IEnumerator ShowUIAniNextTurnUserAndMyTurn()
+	{
+		yield return StartCoroutine(ShowUIAni(uiData.uiNexturnUser, true));
+	}
+
+	// In multiplayer the same user-turn banner opens the waiting state.
+	private IEnumerator ShowUIAniNextTurnUserAndRemainingTurn()
+	{
+		yield return StartCoroutine(ShowUIAni(uiData.uiNexturnUser, true));
+	}
+
+	//몬스터 턴
+	private IEnumerator ShowUIAniNextTurnEnermy()
+	{
+		yield return StartCoroutine(ShowUIAni(uiData.uiNexturnEnemy, true));
+	}
+
+	//스테이지 클리어
+	private IEnumerator ShowUIAniStageClear()
+	{
+		yield return StartCoroutine(ShowUIAni(uiData.uiStageClear, false));
+	}
+
+	//스테이지 실패
+	private IEnumerator ShowUIAniStageFail()
+	{
+		yield return StartCoroutine(ShowUIAni(uiData.uiStageFail, false));
+	}
+
+	//스테이지 포기
+	private IEnumerator ShowUIAniGiveUp()
+	{
+		yield return StartCoroutine(ShowUIAni(uiData.uiStageGiveUp, false));
+	}
+
 	//바닥 깜짝 이펙트
 	public void ShowGroundRectBlack()
 	{
@@ -859,6 +935,53 @@ public partial class GameManager : StateMachineBase
 		ShowPopupPause();
 	}
 
+	/// <summary>
+	/// OK (and the back key) closes it and resumes; cancel asks whether to give up the stage, which
+	/// ends it as a surrender.
+	/// </summary>
+	public void ShowPopupPause()
+	{
+		popupPause = UIPopupPause.Push();
+		((UIPopupPause)popupPause).SetClearData(data.stageData.sRankClearTurn, GetCurrentStageRank());
+		popupPause.onPopupMessage = delegate(UIPopupBase popupBase) {
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok)
+			{
+				HidePopupPause();
+				return;
+			}
+
+			UIPopupExitGameConfirm confirm = (UIPopupExitGameConfirm)UIPopupExitGameConfirm.Push();
+			confirm.SetNormalCardCount((int)data.normalCardCount);
+			confirm.SetSpecialCardCount((int)data.specialCardCount);
+			confirm.onPopupMessage = delegate(UIPopupBase confirmBase) {
+				if (confirmBase.popupParam.msg == UIPopupMsg.Ok)
+				{
+					HidePopupPause();
+					exitType = GameExitType.ExitSurrender;
+					ChangeState(GameState.ExitState);
+				}
+				else
+				{
+					UIPopupBase.Pop(confirmBase);
+				}
+			};
+		};
+	}
+
+	/// <summary>
+	/// Closes the pause popup, and the give-up question over it, and resumes; nothing happens when
+	/// it is not open.
+	/// </summary>
+	public void HidePopupPause()
+	{
+		if (popupPause != null)
+		{
+			popupPause = null;
+			UIPopupBase.Clear();
+			GameEventManager.DispatchEvent(new BaseEvent("BaseEventResume"));
+		}
+	}
+
 	public void UIMenuButtonSetActive(bool value)
 	{
 		uiData.uiMenuButton.gameObject.SetActive(value);
@@ -899,6 +1022,14 @@ public partial class GameManager : StateMachineBase
 		if (GetUIUserStatus(target, out uiUserStatus) == true)
 		{
 			uiUserStatus.SetActiveFlameGlow(true);
+		}
+	}
+
+	private void HideUILabelCount()
+	{
+		for (int i = 0; i < uiData.uiUserStatusList.Length; ++i)
+		{
+			uiData.uiUserStatusList[i].SetActiveLabelCount(false);
 		}
 	}
 

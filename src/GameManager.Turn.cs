@@ -452,7 +452,7 @@ public partial class GameManager
 			
 			// The exit state may have been entered during the defeat wait; continuing would open
 			// the revive flow on top of it.
-			if(this.CurrentState == GameManager.GameState.ExitState) yield break;
+			if((GameState)this.CurrentState == GameManager.GameState.ExitState) yield break;
 			
 			if(IsMultiPlay)
 			{
@@ -703,6 +703,42 @@ public partial class GameManager
 		yield return null;
 	}
 	
+	/// <summary>
+	/// OK buys the revival from the server and revives the team; cancel fails the stage. A refused
+	/// purchase shows the server's error and asks again.
+	/// </summary>
+	void ShowPopupRevive()
+	{
+		UIPopupExitGameConfirm popup = UIPopupBase.Push("ui_popup_game_revive") as UIPopupExitGameConfirm;
+		popup.SetNormalCardCount((int)data.normalCardCount);
+		popup.SetSpecialCardCount((int)data.specialCardCount);
+		popup.onPopupMessage = delegate(UIPopupBase popupBase) {
+			UIPopupBase.Pop(popupBase);
+			if(popupBase.popupParam.msg == UIPopupMsg.Ok)
+			{
+				StartCoroutine(Singleton<ApiManager>.Instance.ApiGameResurrection(IsSinglePlay, delegate(ApiHttpResult result) {
+					if(result.isSuccess)
+					{
+						ChangeState(GameManager.GameState.ReviveState);
+					}
+					else if(result.isApiError)
+					{
+						Singleton<ApiManager>.Instance.ShowApiErrorPopup(result, delegate { ShowPopupRevive(); });
+					}
+					else
+					{
+						ShowPopupRevive();
+					}
+				}));
+			}
+			else
+			{
+				exitType = GameManager.GameExitType.ExitFail;
+				ChangeState(GameManager.GameState.ExitState);
+			}
+		};
+	}
+
 	IEnumerator ReviveWaitingStateEnter()
 	{
 		UIPopupExitGameConfirm popup = UIPopupBase.Push("ui_popup_game_revive_waiting") as UIPopupExitGameConfirm;
@@ -947,6 +983,24 @@ public partial class GameManager
 		yield return null;
 	}
 	#endregion
+	
+	/// <summary>
+	/// Plays the cut scene and calls callback once the player has closed it.
+	/// </summary>
+	IEnumerator ShowUIPopupCutSceneDialog(ExportCutSceneTitle exData, Action callback)
+	{
+		bool closed = false;
+		UIPopupCutScene popup = UIPopupCutScene.PushPopup(exData);
+		popup.onPopupMessage = delegate(UIPopupBase popupBase) {
+			UIPopupBase.Pop(popupBase);
+			closed = true;
+		};
+		while(!closed)
+		{
+			yield return null;
+		}
+		callback();
+	}
 	
 	IEnumerator WaitGuestEnter()
 	{

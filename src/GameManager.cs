@@ -55,6 +55,32 @@ public partial class GameManager : StateMachineBase
 
   private static GameManager instance;
 
+  /// <summary>
+  /// The GameManager of the Game scene: null outside it and once the application is quitting.
+  /// </summary>
+  public static GameManager Instance
+  {
+    get
+    {
+      if (applicationIsQuitting)
+      {
+        return null;
+      }
+
+      if (instance == null)
+      {
+        instance = FindObjectOfType<GameManager>();
+      }
+
+      return instance;
+    }
+  }
+
+  void OnApplicationQuit()
+  {
+    applicationIsQuitting = true;
+  }
+
   public GameManagerUIData uiData;
   public GameObject fenceGameObject;
   public Animator fenceAnimator;
@@ -174,6 +200,40 @@ public partial class GameManager : StateMachineBase
 
   GameExitType exitType;
 
+  /// <summary>
+  /// Setting the turn type keeps the one before it as PreviousTurnType.
+  /// </summary>
+  public GameTurnType CurrentTurnType
+  {
+    get
+    {
+      return currentTurnType;
+    }
+    set
+    {
+      previousTurnType = currentTurnType;
+      currentTurnType = value;
+    }
+  }
+
+  public GameTurnType PreviousTurnType
+  {
+    get
+    {
+      return previousTurnType;
+    }
+  }
+
+  public bool IsUserTurn
+  {
+    get
+    {
+      return currentTurnType == GameTurnType.TurnTypeUser;
+    }
+  }
+
+  // Another version's turn and exit types; GameManager.5.cs holds the ones the code uses.
+#if GAME_TYPES_OTHER_VERSION
   public enum GameTurnType
   {
     UserTurnStartTag = 0,
@@ -207,6 +267,7 @@ public partial class GameManager : StateMachineBase
     GameOver,
     GameClear
   }
+#endif
 
   void AddEventListener()
   {
@@ -555,6 +616,12 @@ public partial class GameManager : StateMachineBase
   public float myTurnElapsedTime = 0f;
 
   /// <summary>
+  /// True when the player chose to resume the saved battle (GameSave.SaveGameMode). A save written
+  /// before the battle began holds nothing to resume, and LoadDataFromSaveFile then turns this off.
+  /// </summary>
+  public bool IsLoadFromSaveFile { get; set; } = GameSave.SaveGameMode;
+
+  /// <summary>
   /// A save whose loaded flag is false is treated as no save, and the game falls back to a fresh
   /// start. Otherwise DataManager and the round and turn counters are restored from it.
   /// </summary>
@@ -719,6 +786,22 @@ public partial class GameManager : StateMachineBase
     }
 
     return data.gameDataList[round - 1].roundData;
+  }
+
+  public bool IsFirstRound
+  {
+    get
+    {
+      return data.currentRound == 1;
+    }
+  }
+
+  public bool IsFinalRound
+  {
+    get
+    {
+      return data.currentRound == data.finalRound;
+    }
   }
 
   private ExMobEntry GetMobEntry(int round)

@@ -48,6 +48,11 @@ public class JsonHelper{
 
         return t;
     }
+
+    public static string SerializeObject(object obj)
+    {
+        return SerializeObject<object>(obj);
+    }
     public static string SerializeObject<T>(object obj)	
     {
         

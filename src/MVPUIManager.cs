@@ -1025,7 +1025,7 @@ public class MVPUIManager : StateMachineBase {
             popup.SetRewardList (dataManager.RelationshipReward.li_relationship);
             popup.onPopupMessage = (popupBase) => {
                 // The confirm button appears only when the popup closes with Done.
-                if (popupBase.popupParam.msg == PopupMessageParam.Msg.Done) {
+                if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
                     btn_confirm.SetActive (true);
                 }
                 UIPopupBase.Pop (popupBase);
@@ -1212,7 +1212,7 @@ public class MVPUIManager : StateMachineBase {
         // Only a Done message lets the coroutine continue. Other messages pop the popup without
         // setting NextStep.
         popup.onPopupMessage = (popupBase) => {
-            if(popupBase.popupParam.msg == PopupMessageParam.Msg.Done) {
+            if(popupBase.popupParam.msg == UIPopupMsg.Ok) {
                 NextStep = true;
             }
             UIPopupBase.Pop(popupBase);

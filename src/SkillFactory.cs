@@ -8,7 +8,7 @@ public static class SkillFactory {
 	public static ActiveSkill Create(Unit owner, ExActiveSkill exActiveSkillData) {
 		ActiveSkill acticeSkill = null;
 		// A NONE skill type yields null without creating an object.
-		if (exActiveSkillData != null && exActiveSkillData.SkillInfo.type != CharacterSkillType.NONE) {
+		if (exActiveSkillData != null && exActiveSkillData.SkillInfo.type != ActiveSkillType.NONE) {
 			// The type's string value must name a class that Type.GetType resolves from a bare
 			// name, and that class must derive from ActiveSkill. Otherwise the GetComponent lookup
 			// yields null, and so does Create.
@@ -57,7 +57,7 @@ public static class SkillFactory {
 
 	public static MobActiveSkill Create(Unit owner, ExMobActiveSkill exActiveSkillData) {
 		MobActiveSkill acticeSkill = null;
-		if (exActiveSkillData != null && exActiveSkillData.SkillInfo.type != CharacterSkillType.NONE) {
+		if (exActiveSkillData != null && exActiveSkillData.SkillInfo.type != MobActiveSkillType.None) {
 			// Same type resolution as for player active skills, but the class must derive from
 			// MobActiveSkill.
 			string typeName = StringValue.GetString(exActiveSkillData.SkillInfo.type);

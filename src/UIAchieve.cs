@@ -344,7 +344,7 @@ public class UIAchieve : UIGNBLayer
         popupAchieve.CHECK_WEEKLY = CHECK_WEEKLY;
         popupAchieve.onPopupMessage = delegate (UIPopupBase popupBase)
         {
-            if ((EPopupMessage)popupBase.popupParam.msg == EPopupMessage.OK)
+            if (popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
                 // Completed entries claim their reward; incomplete ones run their promotion action
                 // instead.
@@ -474,7 +474,7 @@ public class UIAchieve : UIGNBLayer
         popupAchieve.CHECK_WEEKLY = CHECK_WEEKLY;
         popupAchieve.onPopupMessage = delegate (UIPopupBase popupBase)
         {
-            if ((EPopupMessage)popupBase.popupParam.msg == EPopupMessage.OK)
+            if (popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
                 if (achieveData.is_achieve == true)
                 {

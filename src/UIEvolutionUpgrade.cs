@@ -512,7 +512,7 @@ public class UIEvolutionUpgrade : UIGNBLayer
 
 			cpi.onPopupMessage = (popupBase) =>
 			{
-				if(popupBase.popupParam.msg == PopupMessageButton.ButtonIndex0)
+				if(popupBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					this.ExecuteUpgrade();
 				}
@@ -614,7 +614,7 @@ public class UIEvolutionUpgrade : UIGNBLayer
 
 				popup.onPopupMessage = (popupAniBase) =>
 				{
-					if(popupAniBase.popupParam.msg == PopupMessageButton.ButtonIndex0)
+					if(popupAniBase.popupParam.msg == UIPopupMsg.Ok)
 					{
 						// 일러스트 연출 끝났을 때
 						StartCoroutine(this.EvolutionResultPopup(popupAniBase));

@@ -123,7 +123,7 @@ public class UIFriendList : UIGNBLayer
 	private void OnClickUnitDetail(UIUnitSlot item)
 	{
 		Singleton<FGSoundManager>.Instance.PlayEFT(FGSoundDefine.UI_BUTTONTOUCH, 1f);
-		item.ShowUnitDetail(isReadOnly: false);
+		item.ShowUnitDetail(false);
 	}
 
 	private void OnClickFriendSlot(GameObject go)

@@ -166,7 +166,7 @@ public class UIFriendRequestList : UIGNBLayer
 
 			uIPopupBase.onPopupMessage = delegate(UIPopupBase popupBase)
 			{
-				if (popupBase.popupParam.msg == UIPopupMsg.Confirm)
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					ApiManager apimanager = Singleton<ApiManager>.Instance;
 					apimanager.ShowProgress = true;
@@ -257,7 +257,7 @@ public class UIFriendRequestList : UIGNBLayer
 
 		uIPopupBase.onPopupMessage = delegate(UIPopupBase popupBase)
 		{
-			if (popupBase.popupParam.msg == UIPopupMsg.Confirm)
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{
 				StartCoroutine(Singleton<ApiManager>.Instance.ApiSetALLFriendCancel(delegate(ApiHttpResult result)
 				{

@@ -53,7 +53,7 @@ public class UIFriendSearch : UIGNBLayer
 
 		searchPopup.onPopupMessage = delegate(UIPopupBase popupBase)
 		{
-			if (popupBase.popupParam.msg == UIPopupMsg.Confirm)
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{
 				string uiID = searchPopup.transform.FindChild("bg/toucharea/label").GetComponent<UILabel>().text;
 				if (uiID != null && uiID != string.Empty)
@@ -165,7 +165,7 @@ public class UIFriendSearch : UIGNBLayer
 		uiPopupBaes.PopupTextKey = "text_friend_id_no_match";
 		uiPopupBaes.onPopupMessage = delegate(UIPopupBase popupBase)
 		{
-			if (popupBase.popupParam.msg == UIPopupMsg.Confirm)
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{
 				// Confirm here reopens the search popup; other results only close this popup.
 				Start();
@@ -194,7 +194,7 @@ public class UIFriendSearch : UIGNBLayer
 			= string.Format("{0:N0}", Singleton<AppManager>.Instance.userInfo.friendship_point);
 		uIPopupBase.onPopupMessage = delegate(UIPopupBase popupBase)
 		{
-			if (popupBase.popupParam.msg == UIPopupMsg.Confirm)
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{
 				ApiRequestFriend();
 			}

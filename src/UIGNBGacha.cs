@@ -608,7 +608,7 @@ public class UIGNBGacha : UIGNBLayer
     /// </summary>
     bool IsUnitOverflowInven()
     {
-        List<POD_SaveDataUserCharacter> userCharacterList = dataManager.GetUserCharacterList();
+        List<UserCharacter> userCharacterList = dataManager.GetUserCharacterList();
         int currentUnitCount = userCharacterList.Count;
         int maxInvenUnitCount = (int)AppManager.Instance.userInfo.unit_inventory_max;
         if (currentUnitCount <= maxInvenUnitCount)

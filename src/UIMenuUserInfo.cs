@@ -244,7 +244,7 @@ public class UIMenuUserInfo : UIGNBLayer
                 //인사말 출력 대사가 보이지 않습니다.'"; :() / \ -+ @ <> 등 문자 및 특수문자는 입력이 불가능하며,
                 //최 소 2자 이상 입력해주세요.
                 string str = Singleton<AppManager>.Instance.GetSystemText("comment_rule_text2");
-                UIToastMessage.ShowMessage(str, UIToastMessage.AlignMode.Bottom, circularTime: 2f);
+                UIToastMessage.ShowMessage(str, UIToastMessage.AlignMode.Bottom, duration: 2f);
                 // A rejected entry puts the input back to the saved greeting so the field never
                 // shows unsaved text.
                 greetings.value = (string)Singleton<AppManager>.Instance.userInfo.todaycomment;
@@ -255,7 +255,7 @@ public class UIMenuUserInfo : UIGNBLayer
             popup.PopupText = string.Format(Singleton<DataManager>.Instance.GetGameText("text_nickname_change"), _greetings);
             popup.onPopupMessage = popupTextBase =>
             {
-                if (popupTextBase.popupParam.msg == UIPopupMsg.OK)
+                if (popupTextBase.popupParam.msg == UIPopupMsg.Ok)
                 {
                     Singleton<ApiManager>.Instance.ShowProgress = true;
                     StartCoroutine(Singleton<ApiManager>.Instance.ApiSetTodayComment(_greetings, result =>
@@ -325,7 +325,7 @@ public class UIMenuUserInfo : UIGNBLayer
             {
                 //닉네임에는 띄워쓰기 를 사 용 할 수 없으며 현재 설정된 ''"; :() / \ -+ @ <> 등 문자는 사 용 이 불가능 합니다.
                 string str = Singleton<AppManager>.Instance.GetSystemText("nickname_rule_text2");
-                UIToastMessage.ShowMessage(str, UIToastMessage.AlignMode.Bottom, circularTime:2f);
+                UIToastMessage.ShowMessage(str, UIToastMessage.AlignMode.Bottom, duration: 2f);
                 return;
             }
 
@@ -333,7 +333,7 @@ public class UIMenuUserInfo : UIGNBLayer
             updataPopup.PopupText = string.Format(Singleton<DataManager>.Instance.GetGameText("text_nickname_change"), nickName);
             updataPopup.onPopupMessage = popupTextBase =>
             {
-                if (popupTextBase.popupParam.msg == UIPopupMsg.OK)
+                if (popupTextBase.popupParam.msg == UIPopupMsg.Ok)
                 {
                     StartCoroutine(Singleton<ApiManager>.Instance.ApiSetNickName(nickName, result =>
                     {

@@ -407,7 +407,7 @@ public class UIMutationUpgrade : UIGNBLayer
 			}
 			else
 			{
-				if(baseUserCharacter.grade - 2 < i)
+				if((int)baseUserCharacter.grade - 2 < i)
 				{
 					//초월 최대단계 까지 오픈
 					list[i].gameObject.SetActive(false);

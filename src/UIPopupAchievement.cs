@@ -85,9 +85,9 @@ public class UIPopupAchievement : UIPopupBase
 				transform.FindChild("btn_ok/Label").GetComponent<UILabel>().text = Singleton<DataManager>.Instance.GetGameText("text_receive");
 			}
 			else {
-				// Location type ACHIEVE hides ok and centres cancel at y -209. Other location
-				// types turn ok into a challenge button with the friend sprite.
-				if( achieveData.location_type == AchieveLocationType.ACHIEVE ) {
+				// An achievement with no link (location type 0) hides ok and centres cancel at y
+				// -209. Other location types turn ok into a challenge button with the friend sprite.
+				if( achieveData.location_type == 0 ) {
 					transform.FindChild("btn_ok").gameObject.SetActive(false);
 						transform.FindChild("btn_cancel").localPosition = new Vector3(0,-209);
 				}
@@ -112,7 +112,7 @@ public class UIPopupAchievement : UIPopupBase
 			transform.FindChild("btn_ok/Label").GetComponent<UILabel>().text = Singleton<DataManager>.Instance.GetGameText("text_receive");
 		}
 		else {
-			if( achieveWeeklyData.location_type == AchieveLocationType.ACHIEVE ) {
+			if( achieveWeeklyData.location_type == 0 ) {
 				transform.FindChild("btn_ok").gameObject.SetActive(false);
 					transform.FindChild("btn_cancel").localPosition = new Vector3(0,-209);
 			}

@@ -77,10 +77,9 @@ public class UIPopupPause : UIPopupBase
         objectA.FindComponentInChildren<UILocaleText>("Label").SetValue((sRank + 4).ToString());
         objectB.FindComponentInChildren<UILocaleText>("Label").SetValue((sRank + 8).ToString());
 
-        // Relies on StageRank ordering: a rank at or above Rank_S3 also counts as clearing A1 and
-        // B1.
-        objectS.FindComponentInChildren<UIToggle>("ui_toggle_check").Set(rank >= StageRank.Rank_S3);
-        objectA.FindComponentInChildren<UIToggle>("ui_toggle_check").Set(rank >= StageRank.Rank_A1);
-        objectB.FindComponentInChildren<UIToggle>("ui_toggle_check").Set(rank >= StageRank.Rank_B1);
+        // Relies on StageRank ordering: a rank at or above S also counts as clearing A and B.
+        objectS.FindComponentInChildren<UIToggle>("ui_toggle_check").Set(rank >= StageRank.S);
+        objectA.FindComponentInChildren<UIToggle>("ui_toggle_check").Set(rank >= StageRank.A);
+        objectB.FindComponentInChildren<UIToggle>("ui_toggle_check").Set(rank >= StageRank.B);
 	}
 }

@@ -768,7 +768,7 @@ public class UIPopupUnitDetail : UIPopupBase
             p.onPopupMessage = (popupBase) =>
             {
                 var msg = popupBase.popupParam.msg;
-                if (msg == PopupMessage.Message.Ok)
+                if (msg == UIPopupMsg.Ok)
                 {
                     var apimanager = Singleton<ApiManager>.Instance;
                     apimanager.ShowProgress = true;

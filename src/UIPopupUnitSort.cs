@@ -1,5 +1,7 @@
 using UnityEngine;
 
+// Another version's copy of the UnitSort enums; the copy in Define.cs is the one built.
+#if UNIT_SORT_OTHER_VERSION
 public enum UnitSortMode
 {
 	Unit_Number	= 0,
@@ -58,6 +60,7 @@ public enum UnitSortBy
 	 OrderByDescending	= 1,
 	 OrderByAscending	= 0,
 }
+#endif
 
 public class UIPopupUnitSort : UIPopupBase
 {

@@ -388,7 +388,7 @@ public class UIPopupUnitUpgrade : UIPopupBase
 				star_sprites[i].spriteName = "star_on";
 				star_sprites[i].MakePixelPerfect();
 			}
-            else if (ui_unit_slot.userCharacter.grade - 2 < i)
+            else if ((int)ui_unit_slot.userCharacter.grade - 2 < i)
             {
                 star_sprites[i].gameObject.SetActive(false);
             }

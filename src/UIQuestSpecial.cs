@@ -50,7 +50,7 @@ public class UIQuestSpecial : UIGNBLayer
 
 		btn_mode				= tf.FindChild("btn_mode");
 		FGEventListener.Get(btn_mode.gameObject).onClick = OnClickButtonMode;
-		if (dataManager.SelectedPlayMode == PlayMode.Story)
+		if (dataManager.SelectedPlayMode == GamePlayMode.SingleMode)
 		{
 			btn_mode.GetChild(0).GetComponent<UILabel>().text = dataManager.GetGameText("title_substory");
 			btn_mode.GetComponent<UISprite>().spriteName = "btn_sub";
@@ -176,7 +176,7 @@ public class UIQuestSpecial : UIGNBLayer
 		Singleton<FGSoundManager>.Instance.PlayEFT(FGSoundDefine.UI_BUTTONTOUCH, 1.0f);
 
 		// The button leads to the other play mode's quest screen, matching the label InitUI set.
-		if (dataManager.SelectedPlayMode == PlayMode.Story)
+		if (dataManager.SelectedPlayMode == GamePlayMode.SingleMode)
 		{
 			// 메인 화면 전환
 			UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Quest_Senario);

@@ -142,7 +142,7 @@ public class UIQuestStage : UIGNBLayer
 				popup.onPopupMessage = (popupBase) =>
 				{
 					UIPopupBase.Pop(popupBase);
-					if (popupBase.popupParam.msg == PopupMessageParam.COMMON_OK)
+					if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 						StaminaRecharge();
 				};
 			}
@@ -150,7 +150,7 @@ public class UIQuestStage : UIGNBLayer
 		}
 
 		// 다음 화면 구성.
-		if (dataManager.SelectedPlayMode == PlayMode.Story)
+		if (dataManager.SelectedPlayMode == GamePlayMode.SingleMode)
 		{
 			UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Quest_Helper);
 		}
@@ -172,7 +172,7 @@ public class UIQuestStage : UIGNBLayer
 			popup.PopupText = dataManager.GetGameText("crystal_is_low");
 			popup.onPopupMessage = (popupBase) =>
 				{
-					if (popupBase.popupParam.msg == PopupMessageParam.COMMON_OK)
+					if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 					{
 						// 크리스탈 구매 화면으로 이동.
 						UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Shop_CrystalBuy);

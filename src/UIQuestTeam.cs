@@ -165,7 +165,7 @@ public class UIQuestTeam : UIGNBLayer
 
 		// The guest flag depends only on the first team's friend character, and the GUEST label
 		// then goes on every team.
-		if (battleTeamList != null && dataManager.GetUserHelper((ulong)battleTeamList[0].GetFriendCharacter().UserUnit.user_oid).status != FriendStatus.Complete)
+		if (battleTeamList != null && dataManager.GetUserHelper((long)battleTeamList[0].GetFriendCharacter().UserUnit.user_oid).status != FriendStatus.Complete)
 		{
 			isGuestFriend = true;
 		}

@@ -215,7 +215,7 @@ public class UIUnitListTeamSet : UIUnitList
 		unit_compare.SetUnitInfo(selectUnit, item.userCharacter);
 		unit_compare.onPopupMessage = (popupBase) =>
 		{			
-			if (popupBase.popupParam.msg == PopupButtonType.Ok)
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{				
 				IsModifyTeam = true;
 				if (item.userCharacter.IsBattleTeamIndex(currentBattleTeam.TeamIndex))

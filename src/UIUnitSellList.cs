@@ -176,7 +176,7 @@ public class UIUnitSellList : UIUnitList
 			unitSale.SetSaleUnitList(sellUnitList.ToArray());
 			unitSale.onPopupMessage = (popupBase) =>
 			{			
-				if (popupBase.popupParam.msg == PopupButtonType.Ok)
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					// The scroll is read before the reload so LoadUnitList can restore it over the
 					// refreshed data.

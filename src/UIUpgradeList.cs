@@ -28,7 +28,7 @@ public class UIUpgradeList : UIUnitList
 		
 		// A unit with the Training bit in limitType cannot be picked. It is shown as selected,
 		// inactive and with the ban icon.
-		if ((item.userCharacter.Origin.limitType & OriginCharacter.LimitType.Training) > 0)
+		if ((item.userCharacter.Origin.limitType & CharacterLimitType.NO_TRAINING) > 0)
 		{
 			item.isSelected = true;
 			item.isActived = false;
@@ -101,10 +101,10 @@ public class UIUpgradeList : UIUnitList
 			popupBase.PopupText = message;
 			popupBase.onPopupMessage = (popupMessageBase) =>
 			{
-				if (popupMessageBase.popupParam.msg == PopupButtonMessage.OK)
+				if (popupMessageBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					var unitUpgrade = UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Unit_Upgrade) as UIUpgradeUnit;
-					unitUpgrade.SetUpgradeUnit(item.userCharacter, matUnitList);
+					unitUpgrade.SetUpgradeUnit(item.userCharacter, matUnitList, 0f);
 				}
 				UIPopupBase.Pop(popupMessageBase);
 			};
@@ -112,7 +112,7 @@ public class UIUpgradeList : UIUnitList
 		else
 		{
 			var unitUpgrade = UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Unit_Upgrade) as UIUpgradeUnit;
-			unitUpgrade.SetUpgradeUnit(item.userCharacter, matUnitList);
+			unitUpgrade.SetUpgradeUnit(item.userCharacter, matUnitList, 0f);
 		}
 	}
 	

@@ -284,10 +284,10 @@ public class UIUpgradeMatList : UIUnitList {
         {
             // Any material of grade 2 or higher needs confirmation; the popup lists only those
             // units, and the method returns so the upgrade screen is not opened twice.
-            if (matUnitList[i].grade >= 2)
+            if ((int)matUnitList[i].grade >= 2)
             {
                 UIPopupUnitUpgradeCheck popup = (UIPopupUnitUpgradeCheck)UIPopupBase.Push("ui_popup_unit_upgrade_check");
-                popup.matUnitList = matUnitList.Where(a => a.grade >= 2).ToList();
+                popup.matUnitList = matUnitList.Where(a => (int)a.grade >= 2).ToList();
                 popup.onPopupMessage = (popupbase) =>
                 {
                     // A popup message of 0 means confirm; any other value just closes the popup

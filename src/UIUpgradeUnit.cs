@@ -528,7 +528,7 @@ public class UIUpgradeUnit : UIGNBLayer
 
 		pm.PopupText = sb.ToString();
 		pm.onPopupMessage = delegate(UIPopupBase popupBase) {
-			if(popupBase.popupParam.msg == UIPopupOkCancel.ButtonType.OK)
+			if(popupBase.popupParam.msg == UIPopupMsg.Ok)
 				ExecuteUpgrade();
 			UIPopupBase.Pop(popupBase);
 		};

@@ -887,9 +887,9 @@ public class FGSocketBuffer {
 		}
 	}
 
-	public static explicit operator Array(FGSocketBuffer bf)
+	public static implicit operator byte[](FGSocketBuffer bf)
 	{
-		return bf.m_buffer;
+		return ( byte[] )bf.m_buffer;
 	}
 }
 

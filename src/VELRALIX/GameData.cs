@@ -28,7 +28,7 @@ namespace VELRALIX
             public ExPosition currentExportPositionData;
 
             // 유저가 뽑을 수 있는 아이템
-            public RandomSelect<GameItemData> randomSelectGameItemData;
+            public RandomSelect<GameItemData> randomSelectGameItemData = new RandomSelect<GameItemData>();
 
             public List<ApiGameData> gameDataList;
             public List<List<ApiLootData>> lootDataList;

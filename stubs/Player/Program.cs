@@ -1,5 +1,6 @@
 // Stand-in for the Unity player: loads the first scene (Logo), runs frames at a fixed step and
-// stands in for the device and the screen with typed lines on stdin, one command a line.
+// stands in for the device and the screen with typed lines on stdin, one command a line. Without
+// --server it starts the game server's stand-in in this process and points the game at it.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -29,6 +30,8 @@ public static class Program
         {
             if (verbose || type == LogType.Error || type == LogType.Exception) Console.Error.WriteLine("[" + type + "] " + message);
         };
+        if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", new GameServerStub.GameServer().Start(0));
         Start();
 
         BlockingCollection<string> lines = new BlockingCollection<string>();

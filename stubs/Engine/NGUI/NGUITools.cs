@@ -24,7 +24,16 @@ public static class NGUITools
     // that sees the layer (orthographic unless advanced3D).
     public static UIPanel CreateUI(bool advanced3D, int layer)
     {
+        // The scene's UI root on that layer, where there is one; else a new one, standing (as a
+        // placeholder) for the root the scene would hold.
+        foreach (UIRoot existing in Object.FindObjectsOfType<UIRoot>())
+        {
+            if (existing.gameObject.layer != layer) continue;
+            UIPanel[] panels = existing.GetComponents<UIPanel>();
+            if (panels.Length > 0) return panels[0];
+        }
         GameObject root = new GameObject("UI Root");
+        root.isPlaceholder = true;
         root.layer = layer;
         root.AddComponent<UIRoot>();
         UIPanel panel = root.AddComponent<UIPanel>();

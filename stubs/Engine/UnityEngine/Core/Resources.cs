@@ -55,7 +55,9 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                GameObject prefab = new GameObject(Path.GetFileName(path), true);
+                GameObject prefab = file != null && file.EndsWith(".json")
+                    ? PrefabFile.Build(Path.GetFileName(path), File.ReadAllText(file))
+                    : new GameObject(Path.GetFileName(path), true);
                 prefab.isPlaceholder = true;
                 prefab.isAsset = true;
                 if (type == typeof(GameObject)) return prefab;

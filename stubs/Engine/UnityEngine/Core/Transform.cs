@@ -84,7 +84,12 @@ namespace UnityEngine
 
         public Transform root { get { return parentValue == null ? this : parentValue.root; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
+        public Transform GetChild(int index)
+        {
+            // On a placeholder, the children the prefab would hold are made blank when asked for.
+            while (gameObject.isPlaceholder && index >= children.Count && index >= 0) Find("child" + children.Count);
+            return children[index];
+        }
 
         public void SetParent(Transform p) { SetParent(p, true); }
 

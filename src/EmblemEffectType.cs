@@ -1,0 +1,20 @@
+/// <summary>
+/// What a team emblem gives every user unit (EmblemSkill.Apply).
+/// </summary>
+public enum EmblemEffectType
+{
+	EBLEM_ATTACK_UP = 1,
+	EBLEM_HP_UP,
+	EBLEM_MOVE_POWER_UP,
+	EBLEM_BACK_ATTACK_UP,
+	EBLEM_ELEMENT_ATTACK_UP,
+	EBLEM_ELEMENT_DEFENSE_UP,
+	EBLEM_JOB_ATTACK_UP,
+	EBLEM_JOB_DEFENSE_UP,
+	EBLEM_TEAM_ATTACK_UP,
+	EBLEM_TEAM_DEFENSE_UP,
+	EBLEM_SP_HIT,
+	EBLEM_SP_KILL,
+	EBLEM_SP_ROUND,
+	EBLEM_SP_TURN,
+}

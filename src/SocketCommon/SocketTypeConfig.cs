@@ -1,0 +1,9 @@
+namespace SocketCommon
+{
+    /// <summary>
+    /// Socket settings of a SocketConnentor.
+    /// </summary>
+    public class SocketTypeConfig
+    {
+    }
+}
