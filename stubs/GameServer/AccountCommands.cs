@@ -27,31 +27,31 @@ namespace GameServerStub
 
 		void AddAccountCommands()
 		{
-			Add("CLOSERS_EX_SERVER_TIME", false, c => new JObject { { "time", Now } });
-			Add("CLOSERS_EX_GET_VERSION", false, GetVersion);
-			Add("CLOSERS_EX_GET_BANNER_LIST", false, c => new JObject {
+			Add("EX_SERVER_TIME", false, c => new JObject { { "time", Now } });
+			Add("EX_GET_VERSION", false, GetVersion);
+			Add("EX_GET_BANNER_LIST", false, c => new JObject {
 				{ "banner_tbl", new JObject { { "main_area", new JArray() }, { "shop_area", new JArray() }, { "friend_area", new JArray() } } } });
 			Add("ACCOUNT_CREATE", false, AccountCreate);
 			Add("ACCOUNT_LOGIN", false, AccountLogin);
 			Add("ACCOUNT_RESTORE", false, AccountRestore);
 			Add("LANNOVIA_TESTSEARCHUSER", false, BackupUserSearch);
 			Add("ACCOUNT_BACKUP", true, AccountBackup);
-			Add("CLOSERS_EX_USER_INFO", true, c => new JObject { { "user_tbl", UserTbl(c.User) } });
-			Add("CLOSERS_EX_SEARCH_USER_INFO", true, SearchUser);
-			Add("CLOSERS_EX_UPDATE_NICKNAME", true, UpdateNickname);
-			Add("CLOSERS_EX_UPDATE_COMMENT", true, UpdateComment);
-			Add("CLOSERS_EX_USER_PUSH_ONOFF", true, c =>
+			Add("EX_USER_INFO", true, c => new JObject { { "user_tbl", UserTbl(c.User) } });
+			Add("EX_SEARCH_USER_INFO", true, SearchUser);
+			Add("EX_UPDATE_NICKNAME", true, UpdateNickname);
+			Add("EX_UPDATE_COMMENT", true, UpdateComment);
+			Add("EX_USER_PUSH_ONOFF", true, c =>
 			{
 				c.User.Push = c.Bool("pushonoff");
 				return new JObject { { "pushonoff", c.User.Push } };
 			});
-			Add("CLOSERS_EX_UPDATE_TUTORIAL_LEVEL", true, c =>
+			Add("EX_UPDATE_TUTORIAL_LEVEL", true, c =>
 			{
 				TutorialStep(c);
 				return null;
 			});
-			Add("CLOSERS_EX_GET_GAMERECORD", true, GameRecord);
-			Add("CLOSERS_EX_GET_CRYSTAL", true, c => new JObject { { "crystal_log_tbl", ToJson(new ApiCrystalLog {
+			Add("EX_GET_GAMERECORD", true, GameRecord);
+			Add("EX_GET_CRYSTAL", true, c => new JObject { { "crystal_log_tbl", ToJson(new ApiCrystalLog {
 				RemainGoods = c.User.PaidCash, RemainFreeGoods = c.User.Cash - c.User.PaidCash }) } });
 		}
 

@@ -13,22 +13,22 @@ namespace GameServerStub
 
 		void AddFriendCommands()
 		{
-			Add("CLOSERS_EX_GET_FRIEND_LIST", true, c =>
+			Add("EX_GET_FRIEND_LIST", true, c =>
 			{
 				c.User.SyncFriend = false;
 				return FriendTbl(c.User);
 			});
-			Add("CLOSERS_EX_GET_ASSISTANT_LIST", true, HelperList);
-			Add("CLOSERS_EX_SET_FRIEND_REQUEST", true, FriendRequest);
-			Add("CLOSERS_EX_SET_FRIEND_AGREE", true, FriendAgree);
-			Add("CLOSERS_EX_SET_FRIEND_CANCEL", true, c =>
+			Add("EX_GET_ASSISTANT_LIST", true, HelperList);
+			Add("EX_SET_FRIEND_REQUEST", true, FriendRequest);
+			Add("EX_SET_FRIEND_AGREE", true, FriendAgree);
+			Add("EX_SET_FRIEND_CANCEL", true, c =>
 			{
 				long oid = c.Long("friend_oid");
 				Require(c.User.Friends.ContainsKey(oid), ApiErrorType.NotExistsFriend, "That user is not on your list.");
 				Unlink(c.User, oid);
 				return FriendTbl(c.User);
 			});
-			Add("CLOSERS_EX_SET_FRIEND_BATCH_CANCEL", true, c =>
+			Add("EX_SET_FRIEND_BATCH_CANCEL", true, c =>
 			{
 				foreach (long oid in c.User.Friends.Where(p => p.Value.Status == FriendStatus.Request).Select(p => p.Key).ToList())
 					Unlink(c.User, oid);

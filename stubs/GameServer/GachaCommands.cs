@@ -15,14 +15,14 @@ namespace GameServerStub
 
 		void AddGachaCommands()
 		{
-			Add("CLOSERS_EX_GACHA_PRIMIUMGACHA", true, c => Draw(c, PremiumPool(), UIGNBGacha.GachaCostPrimium, 0));
-			Add("CLOSERS_EX_GACHA_PRIMIUMGACHA_FOR_TUTORIAL", true, c =>
+			Add("EX_GACHA_PRIMIUMGACHA", true, c => Draw(c, PremiumPool(), UIGNBGacha.GachaCostPrimium, 0));
+			Add("EX_GACHA_PRIMIUMGACHA_FOR_TUTORIAL", true, c =>
 			{
 				TutorialStep(c);
 				return Draw(c, PremiumPool(), 0, 0);
 			});
-			Add("COLSERS_EX_GACHA_FRIEND", true, c => Draw(c, FriendPool(), 0, UIGNBGacha.GachaCostFriend));
-			Add("CLOSERS_EX_GACHA_CUSTUMGACHA", true, c =>
+			Add("EX_GACHA_FRIEND", true, c => Draw(c, FriendPool(), 0, UIGNBGacha.GachaCostFriend));
+			Add("EX_GACHA_CUSTUMGACHA", true, c =>
 			{
 				Require(string.Equals(c.Str("gacha_kind"), EventGachaKind, StringComparison.OrdinalIgnoreCase) && GachaEvents().Any(e =>
 					e.gacha_kind == GachaKind.EXTRABATMANGACHA && e.is_event && e.begin_date <= Now && Now <= e.end_date),

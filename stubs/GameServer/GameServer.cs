@@ -219,7 +219,10 @@ namespace GameServerStub
 				Call call = new Call(request);
 				try
 				{
+					// A game command is "<game prefix>_EX_<name>" (with the prefix spelled more than one
+					// way in ApiManager); it is looked up by its "EX_<name>" part.
 					string name = (string)request["CMD"];
+					if (name != null) name = System.Text.RegularExpressions.Regex.Replace(name, "^[A-Z]+_(?=EX_)", "");
 					Entry entry;
 					if (name == null || !commands.TryGetValue(name, out entry))
 						throw new ApiError(ApiErrorType.WrongRequest, "Unknown command " + name + ".");

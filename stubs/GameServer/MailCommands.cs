@@ -67,18 +67,18 @@ namespace GameServerStub
 
 		void AddMailCommands()
 		{
-			Add("CLOSERS_EX_GET_POSTBOX_LIST", true, c =>
+			Add("EX_GET_POSTBOX_LIST", true, c =>
 			{
 				c.User.SyncPostbox = false;
 				return PostboxTbl(c.User);
 			});
-			Add("CLOSERS_EX_GET_POSTBOX_REWARD", true, PostboxReward);
-			Add("CLOSERS_EX_GET_POSTBOX_HOLD", true, c =>
+			Add("EX_GET_POSTBOX_REWARD", true, PostboxReward);
+			Add("EX_GET_POSTBOX_HOLD", true, c =>
 			{
 				OwnMail(c.User, c.Long("postbox_oid")).is_hold = c.Bool("ishold");
 				return null;
 			});
-			Add("CLOSERS_EX_GET_POSTBOX_HOLD_BUNDLE", true, c =>
+			Add("EX_GET_POSTBOX_HOLD_BUNDLE", true, c =>
 			{
 				long[] hold = c.Longs("hold_arr_postbox_oid"), open = c.Longs("open_arr_postbox_oid");
 				List<ApiPostBoxData> held = hold.Select(o => OwnMail(c.User, o)).ToList();
@@ -87,32 +87,32 @@ namespace GameServerStub
 				opened.ForEach(m => m.is_hold = false);
 				return PostboxTbl(c.User);
 			});
-			Add("CLOSERS_EX_GET_POSTBOX_REMOVE", true, c =>
+			Add("EX_GET_POSTBOX_REMOVE", true, c =>
 			{
 				RemoveMails(c.User, new[] { OwnMail(c.User, c.Long("postbox_oid")) });
 				return null;
 			});
-			Add("CLOSERS_EX_GET_POSTBOX_REMOVE_BUNDLE", true, c =>
+			Add("EX_GET_POSTBOX_REMOVE_BUNDLE", true, c =>
 			{
 				RemoveMails(c.User, c.Longs("arr_postbox_oid").Select(o => OwnMail(c.User, o)).ToList());
 				return PostboxTbl(c.User);
 			});
-			Add("CLOSERS_EX_GET_POSTBOX_BATCH_REMOVE", true, c =>
+			Add("EX_GET_POSTBOX_BATCH_REMOVE", true, c =>
 			{
 				c.User.Mails.RemoveAll(m => m.is_read && !m.is_hold);
 				return PostboxTbl(c.User);
 			});
-			Add("CLOSERS_EX_GET_EVENT_ATTENDANCE", true, Attendance);
-			Add("CLOSERS_EX_GAME_GET_ACHIEVEMENT", true, c =>
+			Add("EX_GET_EVENT_ATTENDANCE", true, Attendance);
+			Add("EX_GAME_GET_ACHIEVEMENT", true, c =>
 			{
 				c.User.SyncAchieve = false;
 				JObject reply = AchievementTbl(c.User);
 				reply.Merge(WeeklyTbl(c.User));
 				return reply;
 			});
-			Add("CLOSERS_EX_GAME_ACHIEVEMENT_REWARD", true, AchievementReward);
-			Add("CLOSERS_EX_GAME_ACHIEVEMENT_WEEKLY_REWARD", true, WeeklyReward);
-			Add("CLOSERS_EX_GAME_ACHIEVEMENT_ETC", true, c =>
+			Add("EX_GAME_ACHIEVEMENT_REWARD", true, AchievementReward);
+			Add("EX_GAME_ACHIEVEMENT_WEEKLY_REWARD", true, WeeklyReward);
+			Add("EX_GAME_ACHIEVEMENT_ETC", true, c =>
 			{
 				int oid = c.Int("achieve_oid");
 				Achievement a = Achievements.FirstOrDefault(x => x.Oid == oid);

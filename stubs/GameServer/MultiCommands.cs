@@ -17,18 +17,18 @@ namespace GameServerStub
 
 		void AddMultiCommands()
 		{
-			Add("CLOSERS_EX_ROOM_CREATE", true, RoomCreate);
-			Add("CLOSERS_EX_ROOMLIST", true, RoomList);
-			Add("CLOSERS_EX_ROOMJOIN", true, RoomJoin);
-			Add("CLOSERS_EX_MULTI_GAME_START", true, MultiGameStart);
-			Add("CLOSERS_EX_MULTI_GAME_END", true, MultiGameEnd);
-			Add("CLOSERS_EX_SET_FAILED_STAGE_MULTI", true, c =>
+			Add("EX_ROOM_CREATE", true, RoomCreate);
+			Add("EX_ROOMLIST", true, RoomList);
+			Add("EX_ROOMJOIN", true, RoomJoin);
+			Add("EX_MULTI_GAME_START", true, MultiGameStart);
+			Add("EX_MULTI_GAME_END", true, MultiGameEnd);
+			Add("EX_SET_FAILED_STAGE_MULTI", true, c =>
 			{
 				LeaveRooms(c.User);
 				c.User.Playing = null;
 				return null;
 			});
-			Add("CLOSERS_EX_MULTI_GAME_RESURRECTION", true, c =>
+			Add("EX_MULTI_GAME_RESURRECTION", true, c =>
 			{
 				Require(c.User.Playing != null && c.User.Playing.Multi, ApiErrorType.NotExistsGame, "No game to continue.");
 				SpendCash(c.User, ReviveCost);

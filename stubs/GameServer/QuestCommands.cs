@@ -23,33 +23,33 @@ namespace GameServerStub
 
 		void AddQuestCommands()
 		{
-			Add("CLOSERS_EX_GET_CLEAR_STAGE", true, c => new JObject { { "clearstage_tbl", new JArray(c.User.Clears.Select(p =>
+			Add("EX_GET_CLEAR_STAGE", true, c => new JObject { { "clearstage_tbl", new JArray(c.User.Clears.Select(p =>
 				ToJson(new ApiClearStage { stage_id = p.Key, stage_rank = p.Value }))) } });
-			Add("CLOSERS_EX_GET_EVENT_INFORMATION", true, c => new JObject {
+			Add("EX_GET_EVENT_INFORMATION", true, c => new JObject {
 				{ "gacha_event_new_tbl", new JArray(GachaEvents().Select(e => ToJson(e))) },
 				{ "special_dungeon_tbl", new JArray(SpecialDungeons().Select(d => ToJson(d))) },
 				{ "event_standard_dungeon_tbl", new JArray() },
 				{ "enchant_event_tbl", ToJson(new ApiEnchantEvent { is_event = false, begin_date = Now.Date, end_date = Now.Date }) } });
-			Add("CLOSERS_EX_GAME_START", true, GameStart);
-			Add("CLOSERS_EX_GET_GAME_START_DATA", true, c =>
+			Add("EX_GAME_START", true, GameStart);
+			Add("EX_GET_GAME_START_DATA", true, c =>
 			{
 				GameRun run = c.User.Playing;
 				Require(run != null && run.Index == c.Long("gamedata_index") && run.StageId == c.Int("stage_id"), ApiErrorType.NotExistsGame, "No such game.");
 				return GameData(run);
 			});
-			Add("CLOSERS_EX_GAME_END", true, c => GameEnd(c, c.User.Playing));
-			Add("CLOSERS_EX_SET_FAILED_STAGE", true, c =>
+			Add("EX_GAME_END", true, c => GameEnd(c, c.User.Playing));
+			Add("EX_SET_FAILED_STAGE", true, c =>
 			{
 				c.User.Playing = null;
 				return null;
 			});
-			Add("CLOSERS_EX_GAME_RESURRECTION", true, c =>
+			Add("EX_GAME_RESURRECTION", true, c =>
 			{
 				Require(c.User.Playing != null, ApiErrorType.NotExistsGame, "No game to continue.");
 				SpendCash(c.User, ReviveCost);
 				return new JObject { { "user_tbl", UserTbl(c.User) } };
 			});
-			Add("CLOSERS_EX_SUBSCENARIO_GAME_END", true, SubScenarioEnd);
+			Add("EX_SUBSCENARIO_GAME_END", true, SubScenarioEnd);
 		}
 
 		/// <summary>This week's event summon (Monday to Sunday), while its pool has units.</summary>

@@ -26,7 +26,7 @@ namespace GameServerStub
 
 		void AddShopCommands()
 		{
-			Add("CLOSERS_EX_GAME_CRYSTAL_INFO", false, c =>
+			Add("EX_GAME_CRYSTAL_INFO", false, c =>
 			{
 				int system = c.Int("purchase_system");
 				Require(system == 1 || system == 2, ApiErrorType.ParamNotValidError, "Unknown store.");
@@ -38,7 +38,7 @@ namespace GameServerStub
 				product.crystal_info = Products.Select(p => CrystalItem(p, system)).ToList();
 				return new JObject { { "crystal_tbl", ToJson(product) } };
 			});
-			Add("CLOSER_EX_PURCHASE_CRYSTAL_PREORDER", true, c =>
+			Add("EX_PURCHASE_CRYSTAL_PREORDER", true, c =>
 			{
 				int system = c.Int("purchase_system"), no = c.Int("no");
 				Require(system == 1 || system == 2, ApiErrorType.ParamNotValidError, "Unknown store.");
@@ -47,25 +47,25 @@ namespace GameServerStub
 				c.User.Orders.Add(order);
 				return new JObject { { "order_no", order.OrderNo } };
 			});
-			Add("CLOSER_EX_PURCHASE_CRYSTAL_ORDER", true, c =>
+			Add("EX_PURCHASE_CRYSTAL_ORDER", true, c =>
 			{
 				Order order = OpenOrder(c.User, c.Str("order_no"));
 				// The store stand-in never pays, so no receipt can be verified and no order completes.
 				throw new ApiError(ApiErrorType.WrongData, "The payment for order " + order.OrderNo + " could not be verified.");
 			});
-			Add("CLOSER_EX_PURCHASE_CRYSTAL_CANCEL", true, c =>
+			Add("EX_PURCHASE_CRYSTAL_CANCEL", true, c =>
 			{
 				OpenOrder(c.User, c.Str("order_no")).Cancelled = true;
 				return null;
 			});
-			Add("CLOSER_EX_PURCHASE_MONTHLY_AMOUNT", true, c =>
+			Add("EX_PURCHASE_MONTHLY_AMOUNT", true, c =>
 			{
 				DateTime month = new DateTime(Now.Year, Now.Month, 1);
 				int amount = c.User.Orders.Where(o => o.Paid && o.Created >= month)
 					.Sum(o => int.Parse((string)Products.First(p => (int)p[0] == o.ProductNo)[4]));
 				return new JObject { { "purchase_amount", amount } };
 			});
-			Add("CLOSERS_EX_GAME_BATTLECOST_PURCHASE", true, c =>
+			Add("EX_GAME_BATTLECOST_PURCHASE", true, c =>
 			{
 				Account acc = c.User;
 				RecoverEnergy(acc);
@@ -74,7 +74,7 @@ namespace GameServerStub
 				acc.Energy = MaxEnergy(acc);
 				return new JObject { { "user_tbl", UserTbl(acc) } };
 			});
-			Add("CLOSERS_EX_GAME_UNITSLOT_PURCHASE", true, c =>
+			Add("EX_GAME_UNITSLOT_PURCHASE", true, c =>
 			{
 				Account acc = c.User;
 				Require(acc.UnitMax < Tables.Config.inventory_max, ApiErrorType.OverflowData, "Your unit slots are at the maximum.");

@@ -13,34 +13,34 @@ namespace GameServerStub
 
 		void AddUnitCommands()
 		{
-			Add("CLOSERS_EX_GET_UNIT_LIST", true, c => new JObject { { "unit_tbl", UnitList(c.User.Units) } });
-			Add("CLOSERS_EX_SET_UNIT_HOLD", true, c =>
+			Add("EX_GET_UNIT_LIST", true, c => new JObject { { "unit_tbl", UnitList(c.User.Units) } });
+			Add("EX_SET_UNIT_HOLD", true, c =>
 			{
 				OwnUnit(c.User, c.Long("unit_oid")).ishold = c.Bool("ishold");
 				return null;
 			});
-			Add("COLSERS_EX_UNIT_SELL", true, SellUnits);
-			Add("CLOSERS_EX_GET_DECK_LIST", true, c => new JObject { { "deck_tbl", new JArray(c.User.Decks.Select(d => ToJson(d))) } });
-			Add("CLOSERS_EX_SET_DECK", true, SetDeck);
-			Add("CLOSERS_EX_USE_DECK", true, c =>
+			Add("EX_UNIT_SELL", true, SellUnits);
+			Add("EX_GET_DECK_LIST", true, c => new JObject { { "deck_tbl", new JArray(c.User.Decks.Select(d => ToJson(d))) } });
+			Add("EX_SET_DECK", true, SetDeck);
+			Add("EX_USE_DECK", true, c =>
 			{
 				UseDeck(c.User, c.Long("deck_oid"));
 				return null;
 			});
-			Add("CLOSERS_EX_MAKE_TEAM", true, MakeTeam);
-			Add("CLOSERS_EX_GET_COLLECTION", true, c =>
+			Add("EX_MAKE_TEAM", true, MakeTeam);
+			Add("EX_GET_COLLECTION", true, c =>
 			{
 				c.User.SyncCollection = false;
 				return new JObject { { "collection_tbl", new JArray(c.User.Collection.Select(p =>
 					ToJson(new ApiCollectionData { unit_table_index = p.Key, unit_state = p.Value }))) } };
 			});
-			Add("COLSERS_EX_UNIT_STRENGTHEN", true, c => Enchant(c, false));
-			Add("COLSERS_EX_UNIT_STRENGTHEN_FOR_TUTORIAL", true, c => Enchant(c, true));
-			Add("COLSERS_EX_UNIT_OVER_LEVEL", true, c => OverLevel(c, false));
-			Add("COLSERS_EX_UNIT_OVER_LEVEL_FOR_TUTORIAL", true, c => OverLevel(c, true));
-			Add("CLOSERS_EX_UNIT_EVOLUTION", true, c => Evolution(c, false));
-			Add("CLOSERS_EX_UNIT_EVOLUTION_FOR_TUTORIAL", true, c => Evolution(c, true));
-			Add("CLOSERS_EX_UNIT_MUTATION", true, Mutation);
+			Add("EX_UNIT_STRENGTHEN", true, c => Enchant(c, false));
+			Add("EX_UNIT_STRENGTHEN_FOR_TUTORIAL", true, c => Enchant(c, true));
+			Add("EX_UNIT_OVER_LEVEL", true, c => OverLevel(c, false));
+			Add("EX_UNIT_OVER_LEVEL_FOR_TUTORIAL", true, c => OverLevel(c, true));
+			Add("EX_UNIT_EVOLUTION", true, c => Evolution(c, false));
+			Add("EX_UNIT_EVOLUTION_FOR_TUTORIAL", true, c => Evolution(c, true));
+			Add("EX_UNIT_MUTATION", true, Mutation);
 		}
 
 		/// <summary>Sells units for gold; held units, units in a team and NO_SELL units are refused.</summary>
