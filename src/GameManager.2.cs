@@ -143,6 +143,25 @@ public partial class GameManager : StateMachineBase
     }
 
     /// <summary>
+    /// One roll a user turn, from the stage's items on a random cell of the spawn grid;
+    /// gameItemSpawnTurn keeps a resumed turn from rolling again.
+    /// </summary>
+    void RollGameItemSpawn()
+    {
+        if (data.gameItemSpawnTurn == data.currentTurn)
+            return;
+
+        data.gameItemSpawnTurn = data.currentTurn;
+        GameItemData itemData = data.randomSelectGameItemData.GetItem();
+        if (itemData != null)
+        {
+            data.gameItemSpawnData = new GameItemSpawnData();
+            data.gameItemSpawnData.itemId = itemData.id;
+            data.gameItemSpawnData.spawnIndex = UnityEngine.Random.Range(0, data.spawnPositionList.Count);
+        }
+    }
+
+    /// <summary>
     /// NextUnit must be read before ActiveUnit is replaced, because the new NextUnit is taken from
     /// the unit that just became active.
     /// </summary>

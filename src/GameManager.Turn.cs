@@ -7,6 +7,35 @@ using System.Linq;
 
 public partial class GameManager
 {
+	/// <summary>
+	/// Between turns: the units stand still and apart, the next turn is chosen and the battle is
+	/// saved; a mob turn goes to the mobs, a user turn to the player whose unit is next (the others
+	/// wait).
+	/// </summary>
+	IEnumerator ReadyStateEnter()
+	{
+		ResetUnitState();
+		yield return StartCoroutine(ProcessPenetration());
+		
+		ComputeGameTurn();
+		if(IsUserTurn && (IsSinglePlay || IsHost))
+		{
+			RollGameItemSpawn();
+		}
+		ToSaveData();
+		
+		UIMenuButtonSetEnable(true);
+		
+		if(IsUserTurn)
+		{
+			ChangeState(IsMultiPlay && NextUnit.OwnerUserOid != MyUserOid ? GameManager.GameState.WaitingState : GameManager.GameState.UserTurnState);
+		}
+		else
+		{
+			ChangeState(IsMultiPlay && !IsHost ? GameManager.GameState.WaitingState : GameManager.GameState.EnemyAttackState);
+		}
+	}
+	
 	IEnumerator KillUnitStateEnter()
 	{
 		yield return null;

@@ -1284,6 +1284,127 @@ public partial class GameManager : StateMachineBase
     yield return null;
   }
 
+  protected override void OnAwake()
+  {
+    CurrentState = GameState.IntroState;
+  }
+
+  void OnDestroy()
+  {
+    RemoveEventListener();
+
+    if (IsMultiPlay)
+    {
+      CachedGameSocketManager.RemovePacketHandler(NetworkDelegate);
+    }
+  }
+
+  /// <summary>
+  /// Loads what the battle needs: the play mode, the stage data, the team, the HUD and the checks
+  /// that run all battle long. In multiplay everyone waits here until the room starts the game.
+  /// </summary>
+  IEnumerator IntroStateEnter()
+  {
+    IsSinglePlay = CachedDataManager.IsSinglePlay;
+    IsMultiPlay = CachedDataManager.IsMultiPlay;
+    IsHost = CachedDataManager.IsHost;
+    IsGuest = !IsHost;
+    MyUserOid = (long)Singleton<AppManager>.Instance.userInfo.user_oid;
+    gameSettings = CachedDataManager.GetGameSettings();
+    walls = GameObject.Find("Walls").GetComponentsInChildren<Wall>();
+
+    GameUtil.SetUIRoot(CachedUIRoot);
+    GameUtil.SetWorldCamera(CachedMainCamera);
+    GameUtil.SetUICamera(uiData.uiCamera);
+    // Effects pooled by an earlier battle went with its scene.
+    Singleton<FXManager>.Instance.Clear();
+    Singleton<FXManager>.Instance.SetRootUI(CachedUIDefault);
+
+    EntityManager.Initailize();
+    AddEventListener();
+
+    if (IsMultiPlay)
+    {
+      CachedGameSocketManager.AddPacketHandler(NetworkDelegate);
+    }
+
+    yield return StartCoroutine(InitializeData());
+
+    yield return StartCoroutine(LoadBG());
+    yield return StartCoroutine(LoadFence());
+    PreLoadUIPrefab();
+    yield return StartCoroutine(PreLoadCharacterPrefabs());
+    yield return StartCoroutine(PreLoadMobSkillFX());
+
+    yield return StartCoroutine(MakeUser());
+    yield return StartCoroutine(InitializeUIData());
+    yield return StartCoroutine(StartCheck());
+
+    if (IsMultiPlay)
+    {
+      yield return StartCoroutine(IsHost ? WaitGuestEnter() : WaitGameStart());
+
+      // A guest that lost the room has gone to DisconnectedGuestState.
+      if ((GameState)CurrentState != GameState.IntroState)
+      {
+        yield break;
+      }
+    }
+
+    ChangeState(GameState.LoadRoundState);
+  }
+
+  /// <summary>
+  /// After the saved round is made again: the items and mines that were on the field.
+  /// </summary>
+  IEnumerator LoadSaveGameStateEnter()
+  {
+    yield return StartCoroutine(MakeGameItemsFromSave());
+    yield return StartCoroutine(MakeShapesFromSave());
+
+    IsLoadFromSaveFile = false;
+
+    ChangeState(GameState.ReadyState);
+  }
+
+  /// <summary>
+  /// The field scrolls to the round's area, the team heals half of what it lost, the round's mobs
+  /// are made and everyone walks in. A resumed battle makes its saved round.
+  /// </summary>
+  IEnumerator LoadRoundStateEnter()
+  {
+    data.currentExportPositionData = GetPositionData(data.currentRound);
+
+    if (IsLoadFromSaveFile == false)
+    {
+      data.currentTurnInRound = 0;
+    }
+
+    StartCoroutine(UIUpdateRound());
+    StartCoroutine(ShowUIAni(uiData.uiRound, true));
+
+    TranslateBG(data.currentRound);
+    yield return new WaitForSeconds(1f);
+
+    yield return StartCoroutine(RecoveryUserHP());
+
+    // The last round's mobs go back to the pool.
+    EntityManager.ClearMobUnit();
+
+    yield return StartCoroutine(MakeMobs());
+    yield return StartCoroutine(PlaceMobs());
+    yield return StartCoroutine(PlaceUsers());
+    yield return StartCoroutine(EnterUsers());
+    yield return StartCoroutine(EnterMobs());
+
+    UIUpdateMobCount();
+    ShowFXUserAbilitySkill();
+    ShowFXMobAbilitySkill();
+    PlayBGM();
+
+    ChangeState(IsLoadFromSaveFile ? GameState.LoadSaveGameState : GameState.ReadyState);
+  }
+
   public int errorCount = 0;
 
   public bool acceptHost = false;

@@ -8,7 +8,7 @@ using UnityEngine;
 /// <summary>
 /// The room server client: connects to the room's address and port, logs in, makes or joins the
 /// room, sends the battle's room messages (the Call* coroutines) and hands every packet that
-/// arrives, on the main thread, to the added handlers and to the Game scene's GameManager.
+/// arrives, on the main thread, to the added handlers (the screens' and the GameManager's).
 /// </summary>
 public class GameSocketManager : Singleton<GameSocketManager>
 {
@@ -144,11 +144,6 @@ public class GameSocketManager : Singleton<GameSocketManager>
 		if (packetHandler != null)
 		{
 			packetHandler(pb);
-		}
-		GameManager gameManager = FindObjectOfType<GameManager>();
-		if (gameManager != null)
-		{
-			gameManager.NetworkDelegate(pb);
 		}
 	}
 

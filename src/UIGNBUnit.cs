@@ -162,6 +162,9 @@ public class UIGNBUnit : UIGNBLayer
 	/// </summary>
 	private void OnClickButton04()
 	{
+		Singleton<FGSoundManager>.Instance.PlayEFT(FGSoundDefine.UI_BUTTONTOUCH);
+		
+		UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Unit_MutationList);
 	}
 	
 	/// <summary>

@@ -4,10 +4,10 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A grid over a long list that makes only the cells its view can show and reuses them as the
-/// list scrolls: each cell is handed back to the maker with the index it shows next. Cells are
-/// laid out maxPerLine to a row, top down. The view is the clip region of the panel above the
-/// grid; with no clip region every item has a cell. The scroll position runs from 0 (top) to 1
-/// (bottom) and is shown on, and set from, onProgressBar.
+/// list scrolls: each cell is handed back to the maker with the index it shows next, and is named
+/// after it (item_00, item_01...). Cells are laid out maxPerLine to a row, top down. The view is
+/// the clip region of the panel above the grid; with no clip region every item has a cell. The
+/// scroll position runs from 0 (top) to 1 (bottom) and is shown on, and set from, onProgressBar.
 /// </summary>
 public class UIGridReuse : MonoBehaviour
 {
@@ -160,6 +160,7 @@ public class UIGridReuse : MonoBehaviour
 		UIReuseCell reuseCell = made.GetComponent<UIReuseCell>();
 		if(reuseCell == null) reuseCell = made.AddComponent<UIReuseCell>();
 		reuseCell.Index = index;
+		made.name = string.Format("item_{0:00}", index);
 
 		if(k < reuseCellList.Count) reuseCellList[k] = made;
 		else reuseCellList.Add(made);

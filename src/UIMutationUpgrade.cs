@@ -294,7 +294,7 @@ public class UIMutationUpgrade : UIGNBLayer
 		UIMutationChoice unitList = (UIMutationChoice) UIGlobalNavigation.Instance.GNBLayerBack(GNBLayerMode.Unit_MutationChoice);
 		unitList.SetBaseUnit(baseUnit.userCharacter);
 
-		return base.OnGNBLayerBack();
+		return unitList;
 	}
 
 	void OnClickButtonUpgrade()
@@ -506,8 +506,8 @@ public class UIMutationUpgrade : UIGNBLayer
 		popup.onPopupMessage = delegate(UIPopupBase popupBase)
 		{
 			UIPopupBase.Pop(popupBase);
-			// Assumes the layer returned by going back is a UIUnitList; the cast throws otherwise.
-			UIUnitList unitList = (UIUnitList)OnGNBLayerBack();
+			// The mutated unit has no choices left, so the result goes back to the mutation list.
+			UIUnitList unitList = (UIUnitList)UIGlobalNavigation.Instance.GNBLayerBack(GNBLayerMode.Unit_MutationList);
 			unitList.OnPopupUnitDetail(baseUnit.userCharacter);
 		};
 	}

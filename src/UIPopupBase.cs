@@ -455,13 +455,14 @@ public class UIPopupBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The UI that holds the popups of the scene, made on first use in each scene.
+	/// The panel that holds the popups of the scene, under the scene's UI root (whose name and depth
+	/// stay), made on first use in each scene.
 	/// </summary>
 	static Transform PopupRoot()
 	{
 		if(popupRootTrans == null)
 		{
-			UIPanel panel = NGUITools.CreateUI(false, 8);
+			UIPanel panel = NGUITools.AddChild(NGUITools.CreateUI(false, 8).gameObject, null).AddComponent<UIPanel>();
 			panel.name = "ui_popup_root";
 			panel.depth = PopupBaseDepth;
 			popupRootTrans = panel.transform;

@@ -403,11 +403,12 @@ public class UIPopupUnitUpgrade : UIPopupBase
 	}
 	
 	/// <summary>
-	/// Sets only the base unit. unitData_after and resultState keep whatever they already held.
+	/// Shows the unit as it is, with nothing gained; resultState keeps whatever it already held.
 	/// </summary>
 	public void SetBaseUnit(UserCharacter Unit)
 	{
 		unitData_base = Unit;
+		unitData_after = Unit;
 	}
 	
 	public void SetBaseUnit(UserCharacter baseUnit, UserCharacter afterUnit, string _result)

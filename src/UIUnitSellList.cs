@@ -181,9 +181,9 @@ public class UIUnitSellList : UIUnitList
 					// The scroll is read before the reload so LoadUnitList can restore it over the
 					// refreshed data.
 					savePosition = GetScrollPosition();
+					sellUnitList.Clear();
 					LoadSortUnitListData();
 					LoadUnitList();
-					sellUnitList.Clear();
 					btn_sale.isEnabled = false;
 				}
 				

@@ -110,11 +110,12 @@ public class Unit : Entity
 	public bool IsUser { get { return UnitType == Type.User; } }
 	public bool IsMob { get { return UnitType == Type.Mob; } }
 
-	public UnitUser User;
-	public UnitMob Mob;
-	public UserCharacter userCharacter;
-	public Unit NextUnit;
-	public UnitSelector unitSelector;
+	// Links made at run time, not in the prefab.
+	[NonSerialized] public UnitUser User;
+	[NonSerialized] public UnitMob Mob;
+	[NonSerialized] public UserCharacter userCharacter;
+	[NonSerialized] public Unit NextUnit;
+	[NonSerialized] public UnitSelector unitSelector;
 
 	public int orderNo;
 	public string UnitName;
@@ -129,9 +130,9 @@ public class Unit : Entity
 	public int Level;
 	public CharacterElement Element;
 
-	public ExCharacterResourceData resourceData;
-	public ExCharacterSoundData soundData;
-	public ApiLootData lootData;
+	[NonSerialized] public ExCharacterResourceData resourceData;
+	[NonSerialized] public ExCharacterSoundData soundData;
+	[NonSerialized] public ApiLootData lootData;
 	public UnitFeedbackData feedbackData = new UnitFeedbackData();
 
 	public void SetLootData(ApiLootData lootData) {

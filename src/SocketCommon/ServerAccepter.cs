@@ -64,6 +64,7 @@ namespace SocketCommon
         private Func<ServerNetObject> CreateServerNetObject;
         public static ManualResetEvent allDone = new ManualResetEvent(false);
         public int ServerPort;
+        public string ListenAddress;    // the address to bind ("127.0.0.1"); null: the host's third DNS address
 
         public SocketAccepter(Func<ServerNetObject> _CreateServerNetObject = null)
         {
@@ -84,8 +85,7 @@ namespace SocketCommon
         // on UI thread , not used BeginAccpet , 
         public virtual void StartListening()
         {
-            IPHostEntry host = Dns.GetHostEntry(Dns.GetHostName());
-            IPAddress localaddr = host.AddressList[2];
+            IPAddress localaddr = ListenAddress != null ? IPAddress.Parse(ListenAddress) : Dns.GetHostEntry(Dns.GetHostName()).AddressList[2];
             IPEndPoint localEndPoint = new IPEndPoint(localaddr, ServerPort);
             Socket listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             LingerOption _lingerOption = new LingerOption(true, 10);

@@ -96,6 +96,7 @@ namespace GameServerStub
 			Require(!State.Accounts.Values.Any(a => a.Nickname == nickname), ApiErrorType.SameNickName, "That nickname is taken.");
 
 			Account acc = new Account();
+			acc.Tutorial = NewAccountTutorial;
 			acc.Oid = State.NextUserOid++;
 			acc.SessionKey = NewSessionKey();
 			acc.DeviceId = c.Has("device_id") ? c.Str("device_id") : "";

@@ -76,6 +76,8 @@ namespace GameServerStub
 			}
 			f.rspoint_cycle = RsPointCycle;
 			f.rspoint = link != null ? link.RsPoint : 0;
+			f.rspoint_reward_oid = (int)RewardType.GOLD;
+			f.rspoint_reward_value = RsPointGold;
 			return ToJson(f);
 		}
 

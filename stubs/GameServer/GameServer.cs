@@ -44,6 +44,9 @@ namespace GameServerStub
 		/// <summary>Where the room server listens; handed out with room create and join.</summary>
 		public string RoomServerHost { get; set; }
 		public int RoomServerPort { get; set; }
+		/// <summary>The tutorial level a new account starts at: -1, a new user (the default), or a
+		/// finished tutorial (--tutorial-done), to reach the lobby without playing it.</summary>
+		public int NewAccountTutorial = -1;
 
 		public GameServer() : this(Path.Combine(AppContext.BaseDirectory, "Resources"))
 		{
@@ -71,6 +74,7 @@ namespace GameServerStub
 			listener = new TcpListener(IPAddress.Loopback, port);
 			listener.Start();
 			Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+			RoomServerPort = StartRoomServer(port == 0 ? 0 : RoomServerPort);
 			acceptThread = new Thread(AcceptLoop);
 			acceptThread.IsBackground = true;
 			acceptThread.Start();

@@ -72,6 +72,7 @@ namespace GameServerStub
 			CheckStageOpen(acc, stage);
 			ApiMultiRoomPlayer player = RoomPlayer(acc, c.Long("deck_oid"));
 			LeaveRooms(acc);
+			roomDecks[acc.Oid] = c.Long("deck_oid");
 			Room room = new Room { Key = "ROOM" + (State.NextRoomNo++).ToString("D6"), Owner = acc.Oid, StageId = stage.id,
 				ChannelId = c.Int("channel_id"), Password = c.Int("roompasswd") };
 			room.Players.Add(player);
@@ -112,6 +113,7 @@ namespace GameServerStub
 			Require(room.Players.Count < MaxRoomPlayers || room.Players.Any(p => p.player_oid == acc.Oid), ApiErrorType.OverflowData, "That room is full.");
 			CheckStageOpen(acc, Tables.Stage(room.StageId));
 			ApiMultiRoomPlayer player = RoomPlayer(acc, c.Long("deck_oid"));
+			roomDecks[acc.Oid] = c.Long("deck_oid");
 			if (!room.Players.Any(p => p.player_oid == acc.Oid))
 			{
 				LeaveRooms(acc);

@@ -16,11 +16,12 @@ namespace GameServerStub
 				{
 					case "--port": port = int.Parse(args[++i]); break;
 					case "--room-port": server.RoomServerPort = int.Parse(args[++i]); break;
+					case "--tutorial-done": server.NewAccountTutorial = 9; break;
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}
 			Console.WriteLine("game server at " + server.Start(port) + " (" + server.Tables.Characters.Count + " characters, "
-				+ server.Tables.Stages.Count + " stages); Ctrl+C stops it");
+				+ server.Tables.Stages.Count + " stages), room server at " + server.RoomServerHost + ":" + server.RoomServerPort + "; Ctrl+C stops it");
 			ManualResetEvent stop = new ManualResetEvent(false);
 			Console.CancelKeyPress += delegate(object sender, ConsoleCancelEventArgs e)
 			{

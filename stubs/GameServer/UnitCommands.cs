@@ -9,7 +9,7 @@ namespace GameServerStub
 {
 	public partial class GameServer
 	{
-		const int MaxEnchantMaterials = 5;
+		const int MaxEnchantMaterials = 10;
 
 		void AddUnitCommands()
 		{

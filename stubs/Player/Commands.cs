@@ -1,5 +1,5 @@
 // Stand-in for the device's screen, touch and back key: runs the player's typed commands
-// (tap, drag, back, type, wait, show, quit) against the running scene.
+// (tap, drag, back, type, send, wait, show, quit) against the running scene.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -44,9 +44,19 @@ public class Commands
                 {
                     int cut = rest.IndexOf(' ');
                     GameObject go = Find(cut < 0 ? rest : rest.Substring(0, cut));
-                    UIInput input = go == null ? null : go.GetComponents<UIInput>().FirstOrDefault();
+                    UIInput input = go == null ? null : go.GetComponent<UIInput>();
                     if (input == null) { output.WriteLine("type: no input " + rest); break; }
                     input.value = cut < 0 ? "" : rest.Substring(cut + 1);
+                    EngineLoop.Run(Settle);
+                    break;
+                }
+            case "send":
+                {
+                    // A message from the device's plugins (UnitySendMessage): object, method, text.
+                    string[] p = rest.Split(new[] { ' ' }, 3);
+                    GameObject go = Find(p[0]);
+                    if (go == null) { output.WriteLine("send: no object " + p[0]); break; }
+                    go.SendMessage(p[1], p.Length > 2 ? p[2] : "");
                     EngineLoop.Run(Settle);
                     break;
                 }

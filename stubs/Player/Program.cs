@@ -15,6 +15,7 @@ public static class Program
     {
         float limit = 600f;
         bool verbose = false;
+        GameServerStub.GameServer server = new GameServerStub.GameServer();
         for (int i = 0; i < args.Length; ++i)
         {
             switch (args[i])
@@ -23,6 +24,7 @@ public static class Program
                 case "--server": Environment.SetEnvironmentVariable("GAME_SERVER_URL", args[++i]); break;
                 case "--limit": limit = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture); break;
                 case "--verbose": verbose = true; break;
+                case "--tutorial-done": server.NewAccountTutorial = 9; break;
                 default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
             }
         }
@@ -31,7 +33,7 @@ public static class Program
             if (verbose || type == LogType.Error || type == LogType.Exception) Console.Error.WriteLine("[" + type + "] " + message);
         };
         if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", new GameServerStub.GameServer().Start(0));
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Start(0));
         Start();
 
         BlockingCollection<string> lines = new BlockingCollection<string>();

@@ -68,12 +68,13 @@ public sealed class GameRun
 
 	public long UserOid { get { return AppManager.Instance.currentUserID; } }
 
-	/// A new account whose tutorial is done, restarted into the lobby.
-	public static GameRun InLobby(string nickname)
+	/// A new account whose tutorial is done (and what setup changes in it), restarted into the lobby.
+	public static GameRun InLobby(string nickname, Action<GameServerStub.Account> setup = null)
 	{
 		GameRun first = NewAccount(nickname);
 		first.Until(() => AppManager.Instance.isUserLogin && Application.loadedLevelName != "Intro");
 		Server.State.Accounts[first.UserOid].Tutorial = (int)TutorialManager.TutorialMode.MainSceneMode;
+		if (setup != null) setup(Server.State.Accounts[first.UserOid]);
 		GameRun run = new GameRun(first.DataRoot).TapTitle();
 		run.UntilScene("MainGNB");
 		run.Until(() => UIGlobalNavigation.Instance != null && UIGlobalNavigation.Instance.currentLayer != null);

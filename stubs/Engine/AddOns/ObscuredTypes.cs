@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [JsonConverter(typeof(ObscuredJsonConverter))]
-    public struct ObscuredInt : IEquatable<ObscuredInt>
+    public struct ObscuredInt : IEquatable<ObscuredInt>, IFormattable
     {
         readonly int value;
 
@@ -18,10 +18,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public override bool Equals(object p_obj) { return p_obj is ObscuredInt && Equals((ObscuredInt)p_obj); }
         public override int GetHashCode() { return value.GetHashCode(); }
         public override string ToString() { return value.ToString(); }
+        public string ToString(string format, IFormatProvider provider) { return value.ToString(format, provider); }
     }
 
     [JsonConverter(typeof(ObscuredJsonConverter))]
-    public struct ObscuredLong : IEquatable<ObscuredLong>
+    public struct ObscuredLong : IEquatable<ObscuredLong>, IFormattable
     {
         readonly long value;
 
@@ -34,6 +35,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public override bool Equals(object p_obj) { return p_obj is ObscuredLong && Equals((ObscuredLong)p_obj); }
         public override int GetHashCode() { return value.GetHashCode(); }
         public override string ToString() { return value.ToString(); }
+        public string ToString(string format, IFormatProvider provider) { return value.ToString(format, provider); }
     }
 
     // A class, as in the toolkit: a null string converts to a null ObscuredString and back.

@@ -46,7 +46,9 @@ namespace UnityEngine
         /// Clears every object, timer and setting of a previous run (used between tests).
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+            // OnDestroy may make new objects (a singleton asked for again): destroy until none is left.
+            while (objects.Exists(go => !go.destroyed))
+                foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
             objects.Clear(); behaviours.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear();
             destroyQueue.Clear(); PendingRequests.Clear(); Errors.Clear();
             pendingScene = null; pendingOperation = null; loadedScene = ""; QuitRequested = false;

@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.Animator: parameters and the played state are stored; every state reads as finished.
+// Stand-in for UnityEngine.Animator: parameters and the played state are stored; every state reads as
+// finished. The clips are not in the project: a prefab's JSON may give the animation events of the
+// clip it plays (name to seconds), sent to the object as Unity does when the clip reaches them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,6 +25,9 @@ namespace UnityEngine
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
         Dictionary<string, float> floats = new Dictionary<string, float>();
         string stateName;
+        [SerializeField] Dictionary<string, float> events;
+        float clipTime;
+        List<string> sent = new List<string>();
 
         public float speed { get; set; }
 
@@ -47,9 +52,27 @@ namespace UnityEngine
             return floats.TryGetValue(name, out v) ? v : 0f;
         }
 
-        public void Play(string stateName) { this.stateName = stateName; }
-        public void Play(string stateName, int layer, float normalizedTime) { this.stateName = stateName; }
-        public void CrossFade(string stateName, float transitionDuration) { this.stateName = stateName; }
+        public void Play(string stateName) { this.stateName = stateName; OnEnable(); }
+        public void Play(string stateName, int layer, float normalizedTime) { Play(stateName); }
+        public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
+
+        void OnEnable()
+        {
+            clipTime = 0f;
+            sent.Clear();
+        }
+
+        void Update()
+        {
+            if (events == null) return;
+            clipTime += Time.deltaTime * speed;
+            foreach (KeyValuePair<string, float> e in events)
+            {
+                if (e.Value > clipTime || sent.Contains(e.Key)) continue;
+                sent.Add(e.Key);
+                gameObject.SendMessage(e.Key, SendMessageOptions.DontRequireReceiver);
+            }
+        }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(stateName); }
 
@@ -58,6 +81,7 @@ namespace UnityEngine
             Animator a = (Animator)base.CloneComponent();
             a.bools = new Dictionary<string, bool>(bools);
             a.floats = new Dictionary<string, float>(floats);
+            a.sent = new List<string>();
             return a;
         }
     }

@@ -1,0 +1,154 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Gacha and shop: the three draws, the crystal shop's purchase (the store answers unpaid), stamina
+/// and unit slots bought with crystals, and what each refuses.
+/// </summary>
+public class GachaTests
+{
+	static GameServerStub.Account Account(GameRun run) { return GameRun.Server.State.Accounts[run.UserOid]; }
+
+	static string Text(string key) { return DataManager.Instance.GetGameText(key); }
+
+	static string Label(string path) { return GameRun.Find<UILabel>(path).text; }
+
+	/// <summary>
+	/// The gate's clip ends a draw with its animation events; the animator stand-in plays no clip,
+	/// so they are called as the clip calls them, the colour reversal only where it was chosen.
+	/// </summary>
+	static void OpenGate(GameRun run)
+	{
+		Assert.True(run.Until(() => GameRun.Shows("ui_popup_gacha")));
+		Animator gate = GameRun.Find<Animator>("ui_popup_gacha");
+		run.Do("drag ui_popup_gacha/UserInteraction 0 -200", "tap ui_popup_gacha/SetTunnelColor");
+		if (gate.GetBool("Reversal")) run.Do("tap ui_popup_gacha/ReversalUnitColor");
+		run.Do("tap ui_popup_gacha/ResultUnitColor", "tap ui_popup_gacha/FullMarkCheck", "tap ui_popup_gacha/GachaIllustPopup");
+	}
+
+	/// <summary>One draw: its popup's taps, the gate, the drawn unit's illustration, then the list.</summary>
+	static void Draw(GameRun run, params string[] taps)
+	{
+		int units = Account(run).Units.Count;
+		run.Do(taps);
+		OpenGate(run);
+		Assert.Equal(units + 1, Account(run).Units.Count);
+		UserCharacter drawn = DataManager.Instance.GetUserCharacter(Account(run).Units[units].unit_oid);
+		Assert.Equal(drawn.Origin.grade, drawn.grade);
+		Assert.Equal(drawn.name, Label("ui_popup_gacha_illust/ui_box/ui_name"));
+		Assert.Equal(ResourceHelper.LoadCharacterImage(drawn.resImage), GameRun.Find<UITexture>("ui_popup_gacha_illust/ui_illust").mainTexture);
+		run.Do("tap ui_popup_gacha_illust");
+		Assert.Same(drawn, GameRun.Find<UIUnitSlot>("ui_popup_gachalist/ui_scroll/contents/ui_unit_slot").userCharacter);
+		run.Do("tap ui_popup_gachalist/OnPopupCancel");
+		if (GameRun.Shows("ui_popup_new_novel")) run.Do("tap ui_popup_new_novel/OnPopupOk");
+		Assert.False(GameRun.Shows("ui_popup_gachalist") || GameRun.Shows("ui_popup_gacha"));
+	}
+
+	[Fact]
+	public void EachDrawTakesItsCostAndShowsTheUnitItAdds()
+	{
+		GameRun run = GameRun.InLobby("Summoner");
+		run.Do("tap tab_gacha");
+		Draw(run, "tap ui_premium_gacha/btn_single", "tap ui_popup_primium/OnPopupOk");
+		Assert.Equal(5, Account(run).Cash);
+		Draw(run, "tap ui_event_gacha/btn_single", "tap ui_popup_primium/OnPopupOk");
+		Assert.Equal(0, Account(run).Cash);
+		Assert.Equal(0, (int)AppManager.Instance.userInfo.cash);
+		Draw(run, "tap ui_friend_gacha/btn_gacha", "tap ui_popup_friendgacha/OnPopupOk");
+		Assert.Equal(50, Account(run).FriendPoint);
+		Assert.Equal("50", Label("ui_friend_gacha/friendpoint"));
+		Assert.Equal(Account(run).Units.Count, DataManager.Instance.GetUserCharacterList().Count);
+	}
+
+	[Fact]
+	public void DrawsShortOfCrystalsOrPointsAreRefused()
+	{
+		GameRun run = GameRun.InLobby("Short", a => a.FriendPoint = 40);
+		int units = Account(run).Units.Count;
+		run.Do("tap tab_gacha", "tap ui_friend_gacha/btn_gacha");
+		Assert.Equal("40", Label("ui_popup_friendpoint_low/value3"));
+		run.Do("tap ui_popup_friendpoint_low/btn_cancel");
+
+		// The server's own check: the crystals were spent elsewhere since the client last heard.
+		Account(run).Cash = 0;
+		run.Do("tap ui_premium_gacha/btn_single", "tap ui_popup_primium/OnPopupOk");
+		Assert.Equal("Not enough crystals.", Label("ui_popup_Ok/popupText"));
+		run.Do("tap ui_popup_Ok/OnPopupOk");
+		Assert.False(GameRun.Shows("ui_popup_gacha"));
+		Assert.Equal(units, Account(run).Units.Count);
+
+		// Ten draws need 50 crystals; Ok leads to the crystal shop instead.
+		run.Do("tap ui_premium_gacha/btn_multi");
+		Assert.Equal(Text("want_charge"), Label("ui_popup_primium/text"));
+		run.Do("tap ui_popup_primium/OnPopupOk");
+		Assert.True(run.Until(() => GameRun.Shows("ui_shop_crystal")));
+		Assert.Equal(units, Account(run).Units.Count);
+	}
+
+	[Fact]
+	public void DrawsAreRefusedWhileUnitsAreOverTheSlots()
+	{
+		GameRun run = GameRun.InLobby("Crowded", a => a.UnitMax = a.Units.Count - 1);
+		run.Do("tap tab_gacha", "tap ui_premium_gacha/btn_single");
+		Assert.True(GameRun.Shows("ui_popup_unit_overflow"));
+		Assert.False(GameRun.Shows("ui_popup_primium"));
+		Assert.Equal(10, Account(run).Cash);
+	}
+
+	[Fact]
+	public void CrystalShopListsItsItemsAndTheUnpaidPurchaseIsCancelled()
+	{
+		GameRun run = GameRun.InLobby("Buyer");
+		run.Do("tap tab_shop", "tap btn_group/btn_crystal");
+		Assert.Equal("x6", Label("ui_grid/item_00/ui_crystal_count"));
+		Assert.Equal(string.Format(Text("shop_price"), "55000"), Label("ui_grid/item_04/ui_price"));
+
+		// Under 16: the monthly limit is confirmed and kept.
+		run.Do("tap ui_popup_purchase_age_check/btns/btn0", "tap ui_popup_OkCancel/OnPopupOk");
+		Assert.Equal("16", AppManager.GetPlayerPrefsCrypt("AgeCheck"));
+		int asked = InAppBilling.Items.Count;
+		run.Do("tap item_04/btn_buy");
+		Assert.Equal(Text("text_purchase_over"), Label("ui_popup_common_ok/popupText"));
+		run.Do("tap ui_popup_common_ok/OnPopupOk", "tap item_00/btn_buy");
+		Assert.Equal(asked + 1, InAppBilling.Items.Count);
+		Assert.Equal("android.crystal_6", InAppBilling.Items[asked]);
+		Assert.Equal(Text("shop_payment_cancel"), Label("ui_popup_common_ok/popupText"));
+		GameServerStub.Order order = Account(run).Orders[Account(run).Orders.Count - 1];
+		Assert.True(order.Cancelled);
+		Assert.False(order.Paid);
+		Assert.Equal(10, Account(run).Cash);
+	}
+
+	[Fact]
+	public void StaminaAndAUnitSlotAreBoughtWithCrystals()
+	{
+		GameRun run = GameRun.InLobby("Tired", a => { a.Energy = 1; a.EnergyTime = DateTime.Now.AddMinutes(5); });
+		int slots = Account(run).UnitMax;
+		run.Do("tap tab_shop", "tap btn_group/btn_stamina", "tap ui_popup_common_title/OnPopupOk");
+		Assert.Equal(AppManager.Instance.userInfo.bc_max, Account(run).Energy);
+		Assert.Equal(AppManager.Instance.userInfo.bc_max, (int)AppManager.Instance.userInfo.last_energy);
+		Assert.Equal(5, Account(run).Cash);
+		run.Do("tap ui_popup_simplemessage/OnPopupOk", "tap btn_group/btn_inventory", "tap ui_popup_common_title/OnPopupOk");
+		Assert.Equal(slots + 5, Account(run).UnitMax);
+		Assert.Equal(slots + 5, (int)AppManager.Instance.userInfo.unit_inventory_max);
+		Assert.Equal(0, Account(run).Cash);
+
+		// Out of crystals: Ok leads to the crystal shop.
+		run.Do("tap ui_popup_simplemessage/OnPopupOk", "tap btn_group/btn_stamina");
+		Assert.Equal(Text("crystal_is_low"), Label("ui_popup_common_OkCancel/popupText"));
+		run.Do("tap ui_popup_common_OkCancel/OnPopupOk");
+		Assert.True(run.Until(() => GameRun.Shows("ui_shop_crystal")));
+	}
+
+	[Fact]
+	public void FullStaminaAndFullSlotsAreNotBought()
+	{
+		GameRun run = GameRun.InLobby("Full", a => a.UnitMax = 100);
+		run.Do("tap tab_shop", "tap btn_group/btn_stamina");
+		Assert.Equal(Text("stamina_is_max"), Label("ui_popup_common_ok/popupText"));
+		run.Do("tap ui_popup_common_ok/OnPopupOk", "tap btn_group/btn_inventory");
+		Assert.Equal("[b]" + Text("inventory_expand_max"), Label("ui_popup_simplemessage/popupText"));
+		Assert.Equal(10, Account(run).Cash);
+	}
+}
