@@ -398,6 +398,10 @@ public partial class GameManager : StateMachineBase
 		StartCoroutine(UIUpdateSP());
 		StartCoroutine(UIUpdateRound());
 
+		// The loot card counts; KillUnitState counts on from these labels.
+		uiData.cachedCardNumber.text = data.normalCardCount.ToString();
+		uiData.cachedBoxNumber.text = data.specialCardCount.ToString();
+
 		// 솔플은 항상 표시
 		uiData.uiRankCount.SetStageInfo(GetCurrentStageRank(), GetCurrnetStageCount());
 

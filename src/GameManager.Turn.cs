@@ -18,7 +18,8 @@ public partial class GameManager
 		yield return StartCoroutine(ProcessPenetration());
 		
 		ComputeGameTurn();
-		if(IsUserTurn && (IsSinglePlay || IsHost))
+		// The host rolls the item for everyone (a single player hosts his own game).
+		if(IsUserTurn && IsHost)
 		{
 			RollGameItemSpawn();
 		}

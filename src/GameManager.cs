@@ -1329,6 +1329,8 @@ public partial class GameManager : StateMachineBase
     }
 
     yield return StartCoroutine(InitializeData());
+    // The save is read: the next battle starts new.
+    GameSave.SaveGameMode = false;
 
     yield return StartCoroutine(LoadBG());
     yield return StartCoroutine(LoadFence());
@@ -1351,6 +1353,7 @@ public partial class GameManager : StateMachineBase
       }
     }
 
+    TutorialManager.SetEventMessage(TutorialEvent.GameSceneLoad);
     ChangeState(GameState.LoadRoundState);
   }
 

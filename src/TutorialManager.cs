@@ -939,7 +939,7 @@ public class TutorialManager : StateMachineBase
 
         if (mode == TutorialMode.IntroMode)
         {
-            if (eventMessage == TutorialEvent.Prologue)
+            if (eventMessage == TutorialEvent.GNBSceneLoad)
             {
                 CurrentState = TutorialState.IntroState01;
             }
@@ -950,56 +950,56 @@ public class TutorialManager : StateMachineBase
         }
         else if (mode == TutorialMode.EnchantMode)
         {
-            if (eventMessage == TutorialEvent.Prologue)
+            if (eventMessage == TutorialEvent.GNBSceneLoad)
             {
                 CurrentState = TutorialState.EnchantState01;
             }
         }
         else if (mode == TutorialMode.EvolutionMode)
         {
-            if (eventMessage == TutorialEvent.Prologue)
+            if (eventMessage == TutorialEvent.GNBSceneLoad)
             {
                 CurrentState = TutorialState.EvolutionState01;
             }
         }
         else if (mode == TutorialMode.OverLevelMode)
         {
-            if (eventMessage == TutorialEvent.Prologue)
+            if (eventMessage == TutorialEvent.GNBSceneLoad)
             {
                 CurrentState = TutorialState.OverLevelState01;
             }
         }
         else if (mode == TutorialMode.MaxLevelMode)
         {
-            if (eventMessage == TutorialEvent.Prologue)
+            if (eventMessage == TutorialEvent.GNBSceneLoad)
             {
                 CurrentState = TutorialState.MaxLevelState01;
             }
         }
         else if (mode == TutorialMode.GachaMode)
         {
-            if (eventMessage == TutorialEvent.Prologue)
+            if (eventMessage == TutorialEvent.GNBSceneLoad)
             {
                 CurrentState = TutorialState.GachaState01;
             }
         }
         else if (mode == TutorialMode.TeamSettingMode)
         {
-            if (eventMessage == TutorialEvent.Prologue)
+            if (eventMessage == TutorialEvent.GNBSceneLoad)
             {
                 CurrentState = TutorialState.TeamSettingState01;
             }
         }
         else if (mode == TutorialMode.HelperSelectMode)
         {
-            if (eventMessage == TutorialEvent.Prologue)
+            if (eventMessage == TutorialEvent.GNBSceneLoad)
             {
                 CurrentState = TutorialState.HelperSelectState01;
             }
         }
         else if (mode == TutorialMode.MainSceneMode)
         {
-            if (eventMessage == TutorialEvent.Prologue)
+            if (eventMessage == TutorialEvent.GNBSceneLoad)
             {
                 CurrentState = TutorialState.MainSceneState01;
             }

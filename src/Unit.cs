@@ -55,6 +55,8 @@ public class Unit : Entity
 	}
 
 	const string SP_KEY = "IB_SP";
+
+	public int SP { get { return GetData(SP_KEY); } }
 	const string ATTACK_DAMAGE = "IB_ATTACK_DAMAGE";
 
 	#region Team HP
@@ -471,7 +473,7 @@ public class Unit : Entity
 
 	/// <summary>
 	/// One physics step of movement at constant speed; the unit stops when its distance is used
-	/// up.
+	/// up, and an attacker's run is then over (a standing unit pushes nothing away).
 	/// </summary>
 	public void UpdateUnit() {
 		if (!moving) {
@@ -480,6 +482,7 @@ public class Unit : Entity
 		float step = Mathf.Min(CurrentMoveSpeed * Time.fixedDeltaTime, currentMoveDistance);
 		if (step <= 0f) {
 			moving = false;
+			Attacker = false;
 			CurrentMoveSpeed = 0f;
 			currentMoveDistance = 0f;
 			SetAnimationRun(false);

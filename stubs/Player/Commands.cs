@@ -79,8 +79,24 @@ public class Commands
         GameObject go = Find(path);
         if (go != null)
         {
+            // The finger, for what reads the touch itself: down on the object's screen point,
+            // moved over a few frames, lifted.
+            Vector3 at = ScreenPoint(go);
+            Input.FeedMousePosition(at);
+            Input.FeedMouseButton(0, true);
             UICamera.Notify(go, "OnPress", true);
-            if (delta != null) UICamera.Notify(go, "OnDrag", delta);
+            EngineLoop.Step();
+            if (delta != null)
+            {
+                Vector2 d = (Vector2)delta;
+                for (int i = 1; i <= 5; ++i)
+                {
+                    Input.FeedMousePosition(at + new Vector3(d.x, d.y, 0f) * (i / 5f));
+                    EngineLoop.Step();
+                }
+                UICamera.Notify(go, "OnDrag", delta);
+            }
+            Input.FeedMouseButton(0, false);
             UICamera.Notify(go, "OnPress", false);
             if (delta != null) UICamera.Notify(go, "OnDragEnd", null);
             else UICamera.Notify(go, "OnClick", null);
@@ -100,6 +116,13 @@ public class Commands
             return;
         }
         output.WriteLine("tap: nothing at " + path);
+    }
+
+    /// Where the object shows on the screen, through the camera that draws its layer.
+    static Vector3 ScreenPoint(GameObject go)
+    {
+        Camera cam = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => (c.cullingMask & (1 << go.layer)) != 0) ?? Camera.main;
+        return cam == null ? Vector3.zero : cam.WorldToScreenPoint(go.transform.position);
     }
 
     static string Name(GameObject go) { return go.name.Replace("(Clone)", ""); }

@@ -20,6 +20,9 @@ public class UILabel : UIWidget
 
     public Overflow overflowMethod { get { return mOverflow; } set { mOverflow = value; } }
 
+    // NGUI's first set-up of the label (font and size), which a script may send ahead of Start; nothing to set up here.
+    protected void OnStart() { }
+
     // Size of the text as printed in the widget: wrapped at the width, the font shrunk until the lines fit the height.
     public Vector2 printedSize
     {

@@ -178,6 +178,17 @@ namespace UnityEngine
             }
             loadedScene = name;
             Time.levelLoadTime = Time.time;
+            // What the scene holds besides its root, where a job needs it: Resources/scenes/<name>.json,
+            // { "roots": { "<name>": <prefab node, as in PrefabFile> } }.
+            string content = System.IO.Path.Combine(ResourcesRoot, "scenes", name + ".json");
+            if (System.IO.File.Exists(content))
+            {
+                foreach (Newtonsoft.Json.Linq.JProperty r in Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(content))["roots"])
+                {
+                    GameObject made = (GameObject)Object.Instantiate(PrefabFile.Build(r.Name, r.Value.ToString()));
+                    made.name = r.Name;
+                }
+            }
             GameObject root = new GameObject(name);
             root.isPlaceholder = true;
             Type rootType;

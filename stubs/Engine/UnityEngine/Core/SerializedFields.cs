@@ -35,7 +35,15 @@ namespace UnityEngine
                 {
                     if (f.IsInitOnly || f.IsNotSerialized) continue;
                     if (!f.IsPublic && f.GetCustomAttributes(typeof(SerializeField), true).Length == 0) continue;
-                    if (f.GetValue(target) != null) continue;
+                    object current = f.GetValue(target);
+                    if (current != null && depth < 5 && IsGameStruct(f.FieldType))
+                    {
+                        // A [Serializable] struct of the game's: its fields are filled as the owner's are.
+                        FillObject(current, f.FieldType, owner, depth + 1);
+                        f.SetValue(target, current);
+                        continue;
+                    }
+                    if (current != null) continue;
                     object v = Make(f.FieldType, f.Name, owner, depth);
                     if (v != null) f.SetValue(target, v);
                 }
@@ -64,6 +72,11 @@ namespace UnityEngine
                 return o;
             }
             return null;
+        }
+
+        static bool IsGameStruct(Type type)
+        {
+            return type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.IsSerializable && type.Namespace != "UnityEngine" && type.Namespace != "System";
         }
 
         /// A blank object standing for what the scene or prefab would have set.
