@@ -1,39 +1,13 @@
 using System;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Serialization;
 
 /// <summary>
-/// Reads and writes a shop crystal item (ApiCrystalItem) under its JsonProperty names. Being the
-/// class's own converter, it fills and writes the members one by one: handing the whole object to
-/// the serializer would come back here.
+/// Reads and writes a shop crystal item (ApiCrystalItem) under its JsonProperty names, member by
+/// member, as ApiUserInfoConverter does for the user info.
 /// </summary>
-public class ApiCrystalItemConverter : JsonConverter
+public class ApiCrystalItemConverter : ApiUserInfoConverter
 {
 	public override bool CanConvert(Type objectType)
 	{
 		return objectType == typeof(ApiCrystalItem);
-	}
-
-	public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
-	{
-		if (reader.TokenType == JsonToken.Null)
-			return null;
-		ApiCrystalItem crystalItem = new ApiCrystalItem();
-		serializer.Populate(reader, crystalItem);
-		return crystalItem;
-	}
-
-	public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
-	{
-		JsonObjectContract contract = (JsonObjectContract)serializer.ContractResolver.ResolveContract(value.GetType());
-		writer.WriteStartObject();
-		foreach (JsonProperty property in contract.Properties)
-		{
-			if (property.Ignored || !property.Readable)
-				continue;
-			writer.WritePropertyName(property.PropertyName);
-			serializer.Serialize(writer, property.ValueProvider.GetValue(value));
-		}
-		writer.WriteEndObject();
 	}
 }

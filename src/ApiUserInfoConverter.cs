@@ -18,9 +18,9 @@ public class ApiUserInfoConverter : JsonConverter
 	{
 		if (reader.TokenType == JsonToken.Null)
 			return null;
-		ApiUserInfo userInfo = new ApiUserInfo();
-		serializer.Populate(reader, userInfo);
-		return userInfo;
+		object item = Activator.CreateInstance(objectType);
+		serializer.Populate(reader, item);
+		return item;
 	}
 
 	public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

@@ -121,7 +121,9 @@ public class Commands
     /// Where the object shows on the screen, through the camera that draws its layer.
     static Vector3 ScreenPoint(GameObject go)
     {
-        Camera cam = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => (c.cullingMask & (1 << go.layer)) != 0) ?? Camera.main;
+        UICamera ui = UICamera.FindCameraForLayer(go.layer);
+        Camera cam = ui != null ? ui.cachedCamera
+            : UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => (c.cullingMask & (1 << go.layer)) != 0) ?? Camera.main;
         return cam == null ? Vector3.zero : cam.WorldToScreenPoint(go.transform.position);
     }
 
