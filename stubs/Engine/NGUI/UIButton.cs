@@ -9,4 +9,6 @@ public class UIButton : UnityEngine.MonoBehaviour
 
     // Whether clicks reach onClick: the button is switched on and the component is enabled.
     public bool isEnabled { get { return enabled && mIsEnabled; } set { mIsEnabled = value; } }
+
+    void OnClick() { if (isEnabled) EventDelegate.Execute(onClick); }
 }

@@ -119,9 +119,8 @@ public class UICamera : MonoBehaviour
 
     // Delivers a touch event to go as NGUI does: "OnPress" (bool), "OnClick", "OnDrag" (Vector2 delta, in pixels),
     // "OnDragEnd", "OnSelect" (bool), or any other message. The NGUI components on go take it first: a toggle
-    // flips on a click, a slider (on go or its parent, for its thumb) moves on a drag; then UIButton.onClick
-    // (when the button is enabled), UIEventListener, UIEventTrigger, and last go.SendMessage(funcName) to the
-    // scripts. The touch state (hoveredObject, currentTouch.totalDelta, lastWorldPosition, currentCamera,
+    // flips on a click, a slider (on go or its parent, for its thumb) moves on a drag; then UIEventListener and
+    // UIEventTrigger (a click reaches them, and UIButton, by the message), and last go.SendMessage(funcName). The touch state (hoveredObject, currentTouch.totalDelta, lastWorldPosition, currentCamera,
     // isOverUI) is set before the callbacks run.
     public static void Notify(GameObject go, string funcName, object obj)
     {
@@ -155,7 +154,6 @@ public class UICamera : MonoBehaviour
         UIToggle toggle = NGUITools.Find<UIToggle>(go);
         UISlider slider = NGUITools.Find<UISlider>(go);
         if (slider == null && go.transform.parent != null) slider = NGUITools.Find<UISlider>(go.transform.parent.gameObject);
-        UIButton button = NGUITools.Find<UIButton>(go);
         UIEventListener listener = NGUITools.Find<UIEventListener>(go);
         UIEventTrigger trigger = NGUITools.Find<UIEventTrigger>(go);
 
@@ -163,9 +161,6 @@ public class UICamera : MonoBehaviour
         {
             case "OnClick":
                 if (toggle != null && toggle.enabled) Guard(delegate { toggle.Set(!toggle.value); });
-                if (button != null && button.isEnabled) Guard(delegate { EventDelegate.Execute(button.onClick); });
-                if (listener != null && listener.onClick != null) Guard(delegate { listener.onClick(go); });
-                if (trigger != null) Guard(delegate { EventDelegate.Execute(trigger.onClick); });
                 break;
             case "OnPress":
                 if (listener != null && listener.onPress != null) Guard(delegate { listener.onPress(go, (bool)obj); });

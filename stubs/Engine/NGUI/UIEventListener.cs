@@ -12,6 +12,8 @@ public class UIEventListener : MonoBehaviour
     public VectorDelegate onDrag;
     public VoidDelegate onDragEnd;
 
+    void OnClick() { if (onClick != null) onClick(gameObject); }
+
     // The listener of go, added when it has none.
     public static UIEventListener Get(GameObject go)
     {

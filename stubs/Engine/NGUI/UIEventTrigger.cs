@@ -6,4 +6,6 @@ public class UIEventTrigger : UnityEngine.MonoBehaviour
     public List<EventDelegate> onClick = new List<EventDelegate>();
     public List<EventDelegate> onDrag = new List<EventDelegate>();
     public List<EventDelegate> onDragEnd = new List<EventDelegate>();
+
+    void OnClick() { EventDelegate.Execute(onClick); }
 }

@@ -153,6 +153,25 @@ namespace UnityEngine
             return copy;
         }
 
+        static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// A list item that is a plain class holding references (an event list's target): a copy
+        /// pointing at the copies.
+        static object RemapInside(object e, Dictionary<Object, Object> map)
+        {
+            if (e == null || e is string || e.GetType().IsValueType) return e;
+            object copy = null;
+            foreach (FieldInfo f in e.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                Object o = f.GetValue(e) as Object;
+                Object mapped;
+                if ((object)o == null || !map.TryGetValue(o, out mapped)) continue;
+                if (copy == null) copy = memberwiseClone.Invoke(e, null);
+                f.SetValue(copy, mapped);
+            }
+            return copy ?? e;
+        }
+
         static void Remap(Component c, Dictionary<Object, Object> map)
         {
             for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
@@ -176,7 +195,7 @@ namespace UnityEngine
                     else if (v is IList && f.FieldType.IsGenericType && !(v is Array))
                     {
                         IList l = (IList)Activator.CreateInstance(v.GetType());
-                        foreach (object e in (IList)v) l.Add(e is Object && map.TryGetValue((Object)e, out mapped) ? mapped : e);
+                        foreach (object e in (IList)v) l.Add(e is Object && map.TryGetValue((Object)e, out mapped) ? mapped : RemapInside(e, map));
                         f.SetValue(c, l);
                     }
                 }

@@ -85,14 +85,20 @@ namespace UnityEngine
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (type != typeof(GameObject) && !GameObject.CanMake(type) && type != typeof(Transform)) return null;
-                GameObject go = new GameObject(name, true);
-                go.isPlaceholder = true;
-                go.isAsset = owner.gameObject.isAsset;
-                go.transform.SetParentRaw(owner.transform);
-                EngineLoop.AddToScene(go);
+                // A child of that name, where the prefab has one; else a blank child.
+                GameObject go = null;
+                foreach (Transform child in owner.transform) if (child.name == name) { go = child.gameObject; break; }
+                if (go == null)
+                {
+                    go = new GameObject(name, true);
+                    go.isPlaceholder = true;
+                    go.isAsset = owner.gameObject.isAsset;
+                    go.transform.SetParentRaw(owner.transform);
+                    EngineLoop.AddToScene(go);
+                }
                 if (type == typeof(GameObject)) return go;
                 if (type == typeof(Transform)) return go.transform;
-                return go.AddComponent(type);
+                return go.GetComponent(type, false) ?? go.AddComponent(type);
             }
             if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
             Object asset = (Object)Activator.CreateInstance(type, true);
