@@ -129,17 +129,21 @@ public class Commands
 
     static string Name(GameObject go) { return go.name.Replace("(Clone)", ""); }
 
-    /// The newest active object whose path ends with the given names ('/' between them).
+    /// The newest active object whose path ends with the given names ('/' between them); with
+    /// "#n" at the end, the n-th such object in the order made (for objects of the same name).
     public static GameObject Find(string path)
     {
+        int nth = 0;
+        int hash = path.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
         string[] names = path.Trim('/').Split('/');
-        foreach (GameObject go in EngineLoop.Objects().Reverse())
+        foreach (GameObject go in nth > 0 ? EngineLoop.Objects() : EngineLoop.Objects().Reverse())
         {
             if (!go.activeInHierarchy) continue;
             Transform t = go.transform;
             int i = names.Length - 1;
             for (; i >= 0 && t != null; --i, t = t.parent) if (Name(t.gameObject) != names[i]) break;
-            if (i < 0) return go;
+            if (i < 0 && --nth <= 0) return go;
         }
         return null;
     }
