@@ -395,11 +395,11 @@ public class Unit : Entity
 	}
 
 	/// <summary>
-	/// A killed unit is no longer alive; its model and its status bar are hidden.
+	/// A killed unit is no longer alive (and stays asleep, so a killed boss ends its round); its
+	/// model and its status bar are hidden.
 	/// </summary>
 	protected override void OnAfterKill() {
 		alive = false;
-		Sleep = false;
 		spriteObject.SetActive(false);
 		if (IsMob && Mob.UIMobStatus != null) {
 			Mob.UIMobStatus.gameObject.SetActive(false);

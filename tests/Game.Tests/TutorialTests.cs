@@ -28,11 +28,12 @@ public class TutorialTests
 	}
 
 	/// <summary>A new account whose server level is set to the given one, restarted to the lobby.</summary>
-	static GameRun Restarted(string nickname, TutorialManager.TutorialMode level)
+	static GameRun Restarted(string nickname, TutorialManager.TutorialMode level, System.Action<GameServerStub.Account> setup = null)
 	{
 		GameRun first = GameRun.NewAccount(nickname);
 		first.UntilScene("Prologue");
 		Account(first).Tutorial = (int)level;
+		if (setup != null) setup(Account(first));
 		GameRun run = new GameRun(first.DataRoot).TapTitle();
 		Assert.True(run.UntilScene("MainGNB"));
 		return run;
@@ -43,7 +44,13 @@ public class TutorialTests
 	{
 		Unit unit = GameManager.Instance.ActiveUnit;
 		Vector3 at = new Vector3(unit.CenterPosition.x, Mathf.Max(unit.CenterPosition.y, -2.9f));
-		Vector3 aim = EntityManager.ActiveUnitList.Where(m => m.IsMob && m.IsAlive && !m.Sleep).OrderBy(m => Vector3.Distance(m.CenterPosition, at)).First().CenterPosition;
+		Unit mob = EntityManager.ActiveUnitList.Where(m => m.IsMob && m.IsAlive && !m.Sleep).OrderBy(m => Vector3.Distance(m.CenterPosition, at)).FirstOrDefault();
+		if (mob == null)
+		{
+			EngineLoop.Step();
+			return;
+		}
+		Vector3 aim = mob.CenterPosition;
 		Vector3 from = Camera.main.WorldToScreenPoint(at);
 		Vector3 to = Camera.main.WorldToScreenPoint(at - (aim - at).normalized * 2f);
 		Input.FeedMousePosition(from);
@@ -86,8 +93,38 @@ public class TutorialTests
 		return popups;
 	}
 
+	/// <summary>
+	/// Follows the lobby's guide until stop: each line tapped on, each focus pressed, and what the
+	/// player watches in between (an upgrade's animation, an illustration) passed.
+	/// </summary>
+	static void Lead(GameRun run, System.Func<bool> stop)
+	{
+		float end = Time.time + 120f;
+		while (!stop() && Time.time < end)
+		{
+			FGEventListener focus = GameRun.Find<FGEventListener>(Focus), screen = GameRun.Find<FGEventListener>("ui_tutorial/ui_panel_bg/ui_background");
+			string illust = new[] { "overlevelillust", "evolutionillust" }.FirstOrDefault(p => GameRun.Shows("ui_popup_unit_" + p));
+			if (screen != null && screen.onClick != null) run.Do(Next);
+			else if (illust != null) run.Do("wait 2", "tap ui_popup_unit_" + illust, "wait 1");
+			else if (GameRun.Shows("ui_popup_enchant_ani/btn_skip") && !GameRun.Shows("ui_popup_unit_upgrade")) run.Do("wait 1", "tap ui_popup_enchant_ani/btn_skip", "wait 1");
+			else if (focus != null && focus.onClick != null) run.Do("tap " + Focus);
+			else EngineLoop.Step();
+		}
+	}
+
+	const string Focus = "ui_tutorial/ui_panel_mask/ui_focus";
+
+	static GameServerStub.Account Give(GameServerStub.Account acc, params int[] charIds)
+	{
+		foreach (int id in charIds)
+			acc.Units.Add(new ApiUserUnit { unit_oid = GameRun.Server.State.NextUnitOid++, user_oid = acc.Oid, unit_id = id, unit_level = 1 });
+		return acc;
+	}
+
+	static bool Mode(TutorialManager.TutorialMode mode, GameRun run) { return Account(run).Tutorial == (int)mode; }
+
 	[Fact]
-	public void ANewAccountGoesFromThePrologueIntoTheIntroBattlesLessons()
+	public void ANewAccountGoesFromThePrologueThroughTheIntroBattleToTheLobbysDraw()
 	{
 		GameRun run = GameRun.NewAccount("TRookie");
 		Assert.True(run.UntilScene("Prologue"));
@@ -106,9 +143,75 @@ public class TutorialTests
 		Assert.False(GameManager.Instance.uiData.uiMenuButton.gameObject.activeSelf);
 		List<string> lessons = FollowGuide(run, () => GameRun.Shows("ui_tutorial/ui_panel_mask"));
 		Assert.Equal(new[] { "ui_popup_attacktype", "ui_popup_property" }, lessons);
-		// Up to the skill lesson, whose focus stands on the unit to press.
-		Assert.True(GameRun.Shows("ui_tutorial/ui_panel_mask/ui_focus"));
+		// The skill lesson's focus stands on a portrait: pressing it readies that unit's skill.
 		Assert.Equal(-1, Account(run).Tutorial);
+		run.Do("tap " + Focus);
+		Assert.True(GameManager.Instance.uiData.uiUserStatusList[3].Owner.IsUltimateSkillOn);
+		// The boss round's lines, then the clear saves the intro; its cut scene and the result lead to the lobby.
+		FollowGuide(run, () => (GameManager.GameState)GameManager.Instance.CurrentState == GameManager.GameState.ExitState);
+		Assert.True(GameManager.Instance.IsBossRound);
+		Assert.True(run.Until(() => GameRun.Shows("ui_popup_cutscene/ui_bg/ui_bg")));
+		while (GameRun.Shows("ui_popup_cutscene/ui_bg/ui_bg")) run.Do("tap ui_popup_cutscene/ui_bg/ui_bg");
+		Assert.True(run.UntilScene("GameResult"));
+		Assert.True(Mode(TutorialManager.TutorialMode.IntroMode, run));
+		run.Do("wait 3", "tap ui_game_result", "wait 3", "tap ui_game_result", "wait 6", "tap ui_mission_rank", "wait 3", "tap ui_mission_rank", "wait 3", "tap ui_quest_bonus");
+		// The popups of what the stage opened are answered on the way.
+		while (run.Until(() => UIPopupBase.CurrentPopup() != null || Application.loadedLevelName != "GameResult", 5f) && UIPopupBase.CurrentPopup() != null)
+			run.Do("tap " + UIPopupBase.CurrentPopup().PopupTag + "/OnPopupOk");
+		Assert.True(run.UntilScene("MainGNB"));
+
+		// The draw: the tab, the premium draw and its question under the focus; the server saves the mode with the draw.
+		int units = Account(run).Units.Count;
+		Lead(run, () => GameRun.Shows("ui_popup_gacha"));
+		Assert.True(Mode(TutorialManager.TutorialMode.GachaMode, run));
+		Assert.Equal(units + 1, Account(run).Units.Count);
+		run.Do("drag ui_popup_gacha/UserInteraction 0 -200", "tap ui_popup_gacha/SetTunnelColor", "tap ui_popup_gacha/ReversalUnitColor",
+			"tap ui_popup_gacha/ResultUnitColor", "tap ui_popup_gacha/FullMarkCheck", "tap ui_popup_gacha/GachaIllustPopup", "tap ui_popup_gacha_illust",
+			"tap ui_popup_gachalist/OnPopupCancel");
+		if (GameRun.Shows("ui_popup_new_novel")) run.Do("tap ui_popup_new_novel/OnPopupOk");
+		// Back on the main layer, the next mode's lesson begins.
+		Assert.True(Says(run, Word(TutorialManager.TutorialMode.TeamSettingMode, 1, 1)));
+		Assert.Equal(GNBLayerMode.GNB_Main, UIGlobalNavigation.Instance.currentLayer.gnbLayerMode);
+	}
+
+	[Fact]
+	public void TheLobbyLessonsRunFromTeamSettingToHelperSelectEachSaved()
+	{
+		UIPopupUnitSort.SortBy = UnitSortBy.OrderByDescending;
+		UIPopupUnitSort.SortElementBitMask = UnitSortElement.ALL;
+		UIPopupUnitSort.SortGradeBitMask = UnitSortGrade.ALL;
+		// The units the lessons point at: a team unit at its cap to over-level, one a level short of
+		// it to raise and evolve, with the materials, and spare units for each list's focus.
+		GameServerStub.Account acc = null;
+		GameRun run = Restarted("TLessons", TutorialManager.TutorialMode.GachaMode, a =>
+		{
+			acc = a;
+			a.Units[0].unit_level = 29; a.Units[0].unit_total_exp = 10100;
+			a.Units[2].unit_level = 25; a.Units[2].unit_total_exp = 14400;
+			Give(a, 100110001, 100910001, 100910001, 100910001, 100920002, 100130003, 100210002, 100220003, 100310002);
+		});
+		long aidenN = acc.Units[0].unit_oid, aidenR = acc.Units[2].unit_oid, junR = acc.Units[9].unit_oid, lea = acc.Units[11].unit_oid;
+
+		// Team setting: the newest unit takes the team's third place, saved before the mode.
+		Lead(run, () => Mode(TutorialManager.TutorialMode.TeamSettingMode, run));
+		Assert.Equal(lea, acc.Decks[0].unit2);
+		// Enchant: a spare SR fed to the third newest unit, free in the tutorial.
+		Lead(run, () => Mode(TutorialManager.TutorialMode.EnchantMode, run));
+		Assert.True(acc.Unit(junR).unit_total_exp > 0);
+		Assert.Equal(10000, acc.Gold);
+		// Over-level of the unit at its cap, for the table's materials.
+		Lead(run, () => Mode(TutorialManager.TutorialMode.OverLevelMode, run));
+		Assert.Equal(1, acc.Unit(aidenR).level_upgrade);
+		// Max level, then evolution of the unit raised to its last level.
+		Lead(run, () => Mode(TutorialManager.TutorialMode.MaxLevelMode, run));
+		Assert.Equal(30, acc.Unit(aidenN).unit_level);
+		Lead(run, () => Mode(TutorialManager.TutorialMode.EvolutionMode, run));
+		Assert.Equal(100110002, acc.Unit(aidenN).unit_id);
+		// The last lesson starts on the main layer.
+		string helperLine = Word(TutorialManager.TutorialMode.HelperSelectMode, 1, 1);
+		Lead(run, () => GameRun.Shows(Npc) && GameRun.Find<UILabel>(Npc).text == helperLine);
+		Assert.Equal(GNBLayerMode.GNB_Main, UIGlobalNavigation.Instance.currentLayer.gnbLayerMode);
+		Assert.True(DataManager.Instance.IsTutorialMode);
 	}
 
 	[Fact]

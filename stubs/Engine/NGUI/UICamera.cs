@@ -58,7 +58,7 @@ public class UICamera : MonoBehaviour
         return null;
     }
 
-    // Finds the topmost object at a screen point that takes touches: an active widget under a UI root
+    // Finds the topmost object at a screen point that takes touches: an active widget on a layer
     // seen by a UI camera, with an enabled 2D collider or a touch receiver and no disabled collider.
     // Sets hoveredObject and lastWorldPosition on a hit.
     public static bool Raycast(Vector3 inPos)
@@ -72,20 +72,17 @@ public class UICamera : MonoBehaviour
             Camera cam = uicam.cachedCamera;
             if (!uicam.enabled || !uicam.gameObject.activeInHierarchy || cam == null) continue;
             Vector3 world = cam.ScreenToWorldPoint(inPos);
-            foreach (UIRoot root in UIRoot.list)
+            foreach (UIWidget w in UnityEngine.Object.FindObjectsOfType<UIWidget>())
             {
-                foreach (UIWidget w in root.GetComponentsInChildren<UIWidget>())
+                if (!w.enabled || (cam.cullingMask & (1 << w.gameObject.layer)) == 0) continue;
+                if (!TakesTouches(w.gameObject) || !w.Contains(world)) continue;
+                UIPanel panel = w.GetComponentInParent<UIPanel>();
+                int panelDepth = panel != null ? panel.depth : 0;
+                if (best == null || panelDepth > bestPanelDepth || (panelDepth == bestPanelDepth && w.depth >= best.depth))
                 {
-                    if (!w.enabled || (cam.cullingMask & (1 << w.gameObject.layer)) == 0) continue;
-                    if (!TakesTouches(w.gameObject) || !w.Contains(world)) continue;
-                    UIPanel panel = w.GetComponentInParent<UIPanel>();
-                    int panelDepth = panel != null ? panel.depth : 0;
-                    if (best == null || panelDepth > bestPanelDepth || (panelDepth == bestPanelDepth && w.depth >= best.depth))
-                    {
-                        best = w;
-                        bestPanelDepth = panelDepth;
-                        bestPoint = world;
-                    }
+                    best = w;
+                    bestPanelDepth = panelDepth;
+                    bestPoint = world;
                 }
             }
         }
@@ -125,7 +122,9 @@ public class UICamera : MonoBehaviour
     public static void Notify(GameObject go, string funcName, object obj)
     {
         if (go == null || !go.activeInHierarchy) return;
-        mLastEventFrame = Time.frameCount;
+        // Only a touch on NGUI's own objects (under a UIRoot) is over the UI; one on the field is not.
+        bool ui = go.GetComponentInParent<UIRoot>() != null;
+        if (ui) mLastEventFrame = Time.frameCount;
         mHovered = go;
         UICamera cam = FindCameraForLayer(go.layer);
         if (cam != null) mCurrentCamera = cam.cachedCamera;
@@ -135,7 +134,7 @@ public class UICamera : MonoBehaviour
             case "OnPress":
                 if (obj is bool && (bool)obj)
                 {
-                    mPressed = go;
+                    mPressed = ui ? go : null;
                     currentTouch.totalDelta = Vector2.zero;
                     lastWorldPosition = go.transform.position;
                 }

@@ -178,8 +178,10 @@ namespace UnityEngine
             }
             loadedScene = name;
             Time.levelLoadTime = Time.time;
-            // What the scene holds besides its root, where a job needs it: Resources/scenes/<name>.json,
-            // { "roots": { "<name>": <prefab node, as in PrefabFile> } }.
+            // What the scene holds, where a job needs it: Resources/scenes/<name>.json,
+            // { "roots": { "<name>": <prefab node, as in PrefabFile> } }; a root named after the scene
+            // is the scene's root, with its children (the root component's inspector slots).
+            GameObject root = null;
             string content = System.IO.Path.Combine(ResourcesRoot, "scenes", name + ".json");
             if (System.IO.File.Exists(content))
             {
@@ -187,10 +189,14 @@ namespace UnityEngine
                 {
                     GameObject made = (GameObject)Object.Instantiate(PrefabFile.Build(r.Name, r.Value.ToString()));
                     made.name = r.Name;
+                    if (r.Name == name) root = made;
                 }
             }
-            GameObject root = new GameObject(name);
-            root.isPlaceholder = true;
+            if (root == null)
+            {
+                root = new GameObject(name);
+                root.isPlaceholder = true;
+            }
             Type rootType;
             if (Scenes.TryGetValue(name, out rootType) && rootType != null) root.AddComponent(rootType);
             else Debug.LogWarning("Scene '" + name + "' has no root component in the scene table.");

@@ -14,6 +14,8 @@ namespace UnityEngine
 
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
+        // As over a network, an answer takes frames: it is not there before the second frame after the request.
+        readonly int doneFrame = Time.frameCount + 2;
         volatile float progressValue;
         byte[] data;
         string errorValue;
@@ -31,11 +33,11 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return done; } }
+        public bool isDone { get { return done && Time.frameCount >= doneFrame; } }
         public float progress { get { return progressValue; } }
         // Null on success; the transport failure or "<status> <reason>" otherwise.
-        public string error { get { return done ? errorValue : null; } }
-        public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
+        public string error { get { return isDone ? errorValue : null; } }
+        public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
 
         public string text
         {
