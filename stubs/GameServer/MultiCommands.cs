@@ -24,6 +24,7 @@ namespace GameServerStub
 			Add("EX_MULTI_GAME_END", true, MultiGameEnd);
 			Add("EX_SET_FAILED_STAGE_MULTI", true, c =>
 			{
+				CloseRoomSession(c.User.Oid);
 				LeaveRooms(c.User);
 				c.User.Playing = null;
 				return null;
@@ -187,6 +188,7 @@ namespace GameServerStub
 				relations.Add(entry);
 			}
 			reply["relationship_tbl"] = new JObject { { "li_relationship", relations }, { "li_unit", new JArray() } };
+			CloseRoomSession(acc.Oid);
 			LeaveRooms(acc);
 			return reply;
 		}

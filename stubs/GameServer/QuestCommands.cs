@@ -273,6 +273,17 @@ namespace GameServerStub
 			won.Add(run.Bonus.item2);
 			foreach (int id in won.Where(id => id != 0))
 				changed.Add(NewUnit(acc, id));
+			// The tutorial's stage also gives the units its lobby lessons point at, at their levels.
+			if (stage.id == TutorialManager.TutorialStageId)
+			{
+				foreach (TutorialUnit t in Tables.TutorialUnits)
+				{
+					ApiUserUnit unit = NewUnit(acc, t.char_id);
+					unit.unit_level = t.level;
+					unit.unit_total_exp = LevelStartExp(CharacterOf(unit).grade, t.level);
+					changed.Add(unit);
+				}
+			}
 
 			return new JObject {
 				{ "user_tbl", UserTbl(acc) },

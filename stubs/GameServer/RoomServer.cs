@@ -88,13 +88,18 @@ namespace GameServerStub
 			}
 		}
 
-		/// <summary>A connection closed: the player leaves its room, and the others are told.</summary>
+		/// <summary>
+		/// A connection closed: the player leaves its room and the others are told; when it was the
+		/// owner's, the room is closed for them too (Logout_Ack).
+		/// </summary>
 		void OnRoomLeave(RoomSession s, short reason)
 		{
 			lock (State)
 			{
 				if (!sessions.Remove(s) || s.RoomKey == null)
 					return;
+				Room room;
+				bool owner = State.Rooms.TryGetValue(s.RoomKey, out room) && room.Owner == s.Oid;
 				Account acc = Find(s.Oid);
 				if (acc != null)
 					LeaveRooms(acc);
@@ -103,11 +108,23 @@ namespace GameServerStub
 					RoomOut_Ack outAck = new RoomOut_Ack();
 					outAck.MakeRoomOut_Ack(reason, s.Oid);
 					Send(t, outAck);
+					if (owner)
+					{
+						Logout_Ack closed = new Logout_Ack();
+						closed.MakeLogout_Ack(reason);
+						Send(t, closed);
+					}
 				}
-				Room room;
-				if (State.Rooms.TryGetValue(s.RoomKey, out room) && !room.Started)
+				if (!owner && State.Rooms.TryGetValue(s.RoomKey, out room) && !room.Started)
 					SendRoomState(room);
 			}
+		}
+
+		/// <summary>The game ended for the player (its end or failure reached the game server): its room connection closes.</summary>
+		void CloseRoomSession(long oid)
+		{
+			foreach (RoomSession t in sessions.Where(t => t.Oid == oid && t.RoomKey != null).ToList())
+				t.ForceShutdownSocket(0);
 		}
 
 		IEnumerable<RoomSession> RoomSessions(string key)
