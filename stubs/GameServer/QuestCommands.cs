@@ -233,6 +233,12 @@ namespace GameServerStub
 		/// MVP twice), gold for the stamina, friend points for the helper, and the units the mobs
 		/// dropped, the clear loot (rank loot on S) and the lucky bonus.
 		/// </summary>
+		/// <summary>The units the tutorial's stage also gives, those its lobby lessons point at:
+		/// character and level (a unit at its cap to over-level, one below its last level to raise,
+		/// materials to enchant and evolve).</summary>
+		static readonly int[,] TutorialUnits = { { 100110001, 29 }, { 100110002, 25 }, { 100320004, 1 }, { 100320004, 1 },
+			{ 100110001, 1 }, { 100910001, 1 }, { 100910001, 1 }, { 100910001, 1 }, { 100920002, 1 } };
+
 		JObject GameEnd(Call c, GameRun run)
 		{
 			Account acc = c.User;
@@ -276,11 +282,11 @@ namespace GameServerStub
 			// The tutorial's stage also gives the units its lobby lessons point at, at their levels.
 			if (stage.id == TutorialManager.TutorialStageId)
 			{
-				foreach (TutorialUnit t in Tables.TutorialUnits)
+				for (int i = 0; i < TutorialUnits.GetLength(0); ++i)
 				{
-					ApiUserUnit unit = NewUnit(acc, t.char_id);
-					unit.unit_level = t.level;
-					unit.unit_total_exp = LevelStartExp(CharacterOf(unit).grade, t.level);
+					ApiUserUnit unit = NewUnit(acc, TutorialUnits[i, 0]);
+					unit.unit_level = TutorialUnits[i, 1];
+					unit.unit_total_exp = LevelStartExp(CharacterOf(unit).grade, unit.unit_level);
 					changed.Add(unit);
 				}
 			}

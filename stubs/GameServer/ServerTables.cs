@@ -29,7 +29,6 @@ namespace GameServerStub
 		public readonly List<ExStageData> Stages;
 		public readonly List<ExRoundData> Rounds;
 		public readonly List<ExMobEntry> MobEntries;
-		public readonly List<TutorialUnit> TutorialUnits;
 		/// <summary>The client's app config (stamina recharge, prices, limits), as the game reads it.</summary>
 		public readonly AppConfig Config = new AppConfig();
 
@@ -51,7 +50,6 @@ namespace GameServerStub
 			Stages = Load<ExStageData>();
 			Rounds = Load<ExRoundData>();
 			MobEntries = Load<ExMobEntry>();
-			TutorialUnits = Load<TutorialUnit>();
 
 			string config = Directory.Exists(resourcesDir)
 				? Directory.GetFiles(resourcesDir, "ExportAppConfigs.json", SearchOption.AllDirectories).FirstOrDefault()
@@ -147,12 +145,5 @@ namespace GameServerStub
 		{
 			return MobEntries.Find(m => m.id == id);
 		}
-	}
-
-	/// <summary>A unit the tutorial's stage gives (TableData/TutorialUnit.json): a character at a level.</summary>
-	public class TutorialUnit
-	{
-		public int char_id;
-		public int level;
 	}
 }

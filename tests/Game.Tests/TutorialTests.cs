@@ -28,12 +28,11 @@ public class TutorialTests
 	}
 
 	/// <summary>A new account whose server level is set to the given one, restarted to the lobby.</summary>
-	static GameRun Restarted(string nickname, TutorialManager.TutorialMode level, System.Action<GameServerStub.Account> setup = null)
+	static GameRun Restarted(string nickname, TutorialManager.TutorialMode level)
 	{
 		GameRun first = GameRun.NewAccount(nickname);
 		first.UntilScene("Prologue");
 		Account(first).Tutorial = (int)level;
-		if (setup != null) setup(Account(first));
 		GameRun run = new GameRun(first.DataRoot).TapTitle();
 		Assert.True(run.UntilScene("MainGNB"));
 		return run;
@@ -114,18 +113,18 @@ public class TutorialTests
 
 	const string Focus = "ui_tutorial/ui_panel_mask/ui_focus";
 
-	static GameServerStub.Account Give(GameServerStub.Account acc, params int[] charIds)
-	{
-		foreach (int id in charIds)
-			acc.Units.Add(new ApiUserUnit { unit_oid = GameRun.Server.State.NextUnitOid++, user_oid = acc.Oid, unit_id = id, unit_level = 1 });
-		return acc;
-	}
-
 	static bool Mode(TutorialManager.TutorialMode mode, GameRun run) { return Account(run).Tutorial == (int)mode; }
 
 	[Fact]
-	public void ANewAccountGoesFromThePrologueThroughTheIntroBattleToTheLobbysDraw()
+	public void ANewAccountPlaysTheTutorialFromThePrologueThroughEveryLessonToItsEnd()
 	{
+		UIPopupUnitSort.SortBy = UnitSortBy.OrderByDescending;
+		UIPopupUnitSort.SortElementBitMask = UnitSortElement.ALL;
+		UIPopupUnitSort.SortGradeBitMask = UnitSortGrade.ALL;
+		// Another player, for the helper list.
+		GameServerStub.Account mentor = new GameServerStub.Account { Oid = GameRun.Server.State.NextUserOid++, Nickname = "TMentor" };
+		mentor.Units.Add(new ApiUserUnit { unit_oid = GameRun.Server.State.NextUnitOid++, user_oid = mentor.Oid, unit_id = 100120002, unit_level = 1 });
+		GameRun.Server.State.Accounts[mentor.Oid] = mentor;
 		GameRun run = GameRun.NewAccount("TRookie");
 		Assert.True(run.UntilScene("Prologue"));
 		Assert.True(run.UntilScene("MainGNB"));
@@ -159,12 +158,19 @@ public class TutorialTests
 		while (run.Until(() => UIPopupBase.CurrentPopup() != null || Application.loadedLevelName != "GameResult", 5f) && UIPopupBase.CurrentPopup() != null)
 			run.Do("tap " + UIPopupBase.CurrentPopup().PopupTag + "/OnPopupOk");
 		Assert.True(run.UntilScene("MainGNB"));
+		// The clear gave the units the lessons point at, after the loot (TableData/TutorialUnit.json: Aiden N
+		// at 29, Aiden R at its cap, two Kai SSR, an Aiden N, three dummies and a power core).
+		GameServerStub.Account acc = Account(run);
+		List<ApiUserUnit> given = acc.Units.Skip(acc.Units.Count - 9).ToList();
+		Assert.Equal(new[] { 29, 25 }, given.Take(2).Select(u => u.unit_level));
+		Assert.Equal(acc.Units.Count, DataManager.Instance.GetUserCharacterList().Count);
 
 		// The draw: the tab, the premium draw and its question under the focus; the server saves the mode with the draw.
-		int units = Account(run).Units.Count;
+		int units = acc.Units.Count;
 		Lead(run, () => GameRun.Shows("ui_popup_gacha"));
 		Assert.True(Mode(TutorialManager.TutorialMode.GachaMode, run));
-		Assert.Equal(units + 1, Account(run).Units.Count);
+		Assert.Equal(units + 1, acc.Units.Count);
+		long drawn = acc.Units.Last().unit_oid;
 		run.Do("drag ui_popup_gacha/UserInteraction 0 -200", "tap ui_popup_gacha/SetTunnelColor", "tap ui_popup_gacha/ReversalUnitColor",
 			"tap ui_popup_gacha/ResultUnitColor", "tap ui_popup_gacha/FullMarkCheck", "tap ui_popup_gacha/GachaIllustPopup", "tap ui_popup_gacha_illust",
 			"tap ui_popup_gachalist/OnPopupCancel");
@@ -172,46 +178,46 @@ public class TutorialTests
 		// Back on the main layer, the next mode's lesson begins.
 		Assert.True(Says(run, Word(TutorialManager.TutorialMode.TeamSettingMode, 1, 1)));
 		Assert.Equal(GNBLayerMode.GNB_Main, UIGlobalNavigation.Instance.currentLayer.gnbLayerMode);
-	}
 
-	[Fact]
-	public void TheLobbyLessonsRunFromTeamSettingToHelperSelectEachSaved()
-	{
-		UIPopupUnitSort.SortBy = UnitSortBy.OrderByDescending;
-		UIPopupUnitSort.SortElementBitMask = UnitSortElement.ALL;
-		UIPopupUnitSort.SortGradeBitMask = UnitSortGrade.ALL;
-		// The units the lessons point at: a team unit at its cap to over-level, one a level short of
-		// it to raise and evolve, with the materials, and spare units for each list's focus.
-		GameServerStub.Account acc = null;
-		GameRun run = Restarted("TLessons", TutorialManager.TutorialMode.GachaMode, a =>
-		{
-			acc = a;
-			a.Units[0].unit_level = 29; a.Units[0].unit_total_exp = 10100;
-			a.Units[2].unit_level = 25; a.Units[2].unit_total_exp = 14400;
-			Give(a, 100110001, 100910001, 100910001, 100910001, 100920002, 100130003, 100210002, 100220003, 100310002);
-		});
-		long aidenN = acc.Units[0].unit_oid, aidenR = acc.Units[2].unit_oid, junR = acc.Units[9].unit_oid, lea = acc.Units[11].unit_oid;
-
-		// Team setting: the newest unit takes the team's third place, saved before the mode.
+		// Team setting: the drawn unit takes the team's third place, saved before the mode.
 		Lead(run, () => Mode(TutorialManager.TutorialMode.TeamSettingMode, run));
-		Assert.Equal(lea, acc.Decks[0].unit2);
-		// Enchant: a spare SR fed to the third newest unit, free in the tutorial.
+		Assert.Equal(drawn, acc.Decks[0].unit2);
+		// Enchant: the first Kai, first in grade order, fed to the second, the third newest unit; free in the tutorial.
+		long gold = acc.Gold;
 		Lead(run, () => Mode(TutorialManager.TutorialMode.EnchantMode, run));
-		Assert.True(acc.Unit(junR).unit_total_exp > 0);
-		Assert.Equal(10000, acc.Gold);
-		// Over-level of the unit at its cap, for the table's materials.
+		Assert.Null(acc.Unit(given[2].unit_oid));
+		Assert.Equal(800, given[3].unit_total_exp);
+		Assert.Equal(gold, acc.Gold);
+		// Over-level of the Aiden R at its cap, for the table's materials.
 		Lead(run, () => Mode(TutorialManager.TutorialMode.OverLevelMode, run));
-		Assert.Equal(1, acc.Unit(aidenR).level_upgrade);
-		// Max level, then evolution of the unit raised to its last level.
+		Assert.Equal(1, given[1].level_upgrade);
+		// Max level of the top unit, the Aiden N, with the other Kai; then its evolution.
 		Lead(run, () => Mode(TutorialManager.TutorialMode.MaxLevelMode, run));
-		Assert.Equal(30, acc.Unit(aidenN).unit_level);
+		Assert.Equal(30, given[0].unit_level);
+		Assert.Null(acc.Unit(given[3].unit_oid));
 		Lead(run, () => Mode(TutorialManager.TutorialMode.EvolutionMode, run));
-		Assert.Equal(100110002, acc.Unit(aidenN).unit_id);
-		// The last lesson starts on the main layer.
-		string helperLine = Word(TutorialManager.TutorialMode.HelperSelectMode, 1, 1);
-		Lead(run, () => GameRun.Shows(Npc) && GameRun.Find<UILabel>(Npc).text == helperLine);
-		Assert.Equal(GNBLayerMode.GNB_Main, UIGlobalNavigation.Instance.currentLayer.gnbLayerMode);
-		Assert.True(DataManager.Instance.IsTutorialMode);
+		Assert.Equal(100110002, given[0].unit_id);
+
+		// Helper selection: play, single, standard, the chapter, the stage and the helper under the focus; saved, then the start.
+		Lead(run, () => Application.loadedLevelName != "MainGNB");
+		Assert.True(Mode(TutorialManager.TutorialMode.HelperSelectMode, run));
+		Assert.False(DataManager.Instance.IsTutorialMode);
+		// A normal battle with the helper picked, then the lobby's last talk saves the end.
+		Assert.True(run.UntilScene("Game"));
+		Assert.Equal(DataManager.Instance.GetUserHelperList()[0].friend_oid, acc.Playing.HelperOid);
+		Assert.True(run.Until(() => GameManager.Instance != null && (GameManager.GameState)GameManager.Instance.CurrentState == GameManager.GameState.UserTurnState));
+		run.Do("tap Game/OnClickMenu", "tap ui_popup_pause/OnPopupCancel", "tap ui_popup_exit_game_confirm/OnPopupOk");
+		Assert.True(run.UntilScene("MainGNB"));
+		Assert.True(Says(run, Word(TutorialManager.TutorialMode.MainSceneMode, 1, 1)));
+		Lead(run, () => Mode(TutorialManager.TutorialMode.MainSceneMode, run));
+		Assert.True(run.Until(() => !GameRun.Shows("ui_tutorial")));
+		Assert.False(DataManager.Instance.IsTutorialMode);
+
+		// A restart shows no guide.
+		run = new GameRun(run.DataRoot).TapTitle();
+		Assert.True(run.UntilScene("MainGNB"));
+		run.Do("wait 3");
+		Assert.False(GameRun.Shows("ui_tutorial"));
 	}
 
 	[Fact]
