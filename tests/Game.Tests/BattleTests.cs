@@ -54,7 +54,7 @@ public class BattleTests
 
 	/// A finger put on the unit (above the bottom strip, which takes no pull), pulled back away
 	/// from the aim by length (world units) and lifted.
-	static void Pull(Unit unit, Vector3 aim, float length)
+	internal static void Pull(Unit unit, Vector3 aim, float length)
 	{
 		Camera cam = Camera.main;
 		Vector3 at = new Vector3(unit.CenterPosition.x, Mathf.Max(unit.CenterPosition.y, -2.9f));
@@ -80,7 +80,7 @@ public class BattleTests
 		EngineLoop.Step();
 	}
 
-	static Unit NearestMob(Unit unit)
+	internal static Unit NearestMob(Unit unit)
 	{
 		return EntityManager.ActiveUnitList.Where(m => m.IsMob && m.IsAlive && !m.Sleep).OrderBy(m => Vector3.Distance(m.CenterPosition, unit.CenterPosition)).First();
 	}

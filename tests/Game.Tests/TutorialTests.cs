@@ -42,26 +42,12 @@ public class TutorialTests
 	static void Shoot()
 	{
 		Unit unit = GameManager.Instance.ActiveUnit;
-		Vector3 at = new Vector3(unit.CenterPosition.x, Mathf.Max(unit.CenterPosition.y, -2.9f));
-		Unit mob = EntityManager.ActiveUnitList.Where(m => m.IsMob && m.IsAlive && !m.Sleep).OrderBy(m => Vector3.Distance(m.CenterPosition, at)).FirstOrDefault();
-		if (mob == null)
+		if (!EntityManager.ActiveUnitList.Any(m => m.IsMob && m.IsAlive && !m.Sleep))
 		{
 			EngineLoop.Step();
 			return;
 		}
-		Vector3 aim = mob.CenterPosition;
-		Vector3 from = Camera.main.WorldToScreenPoint(at);
-		Vector3 to = Camera.main.WorldToScreenPoint(at - (aim - at).normalized * 2f);
-		Input.FeedMousePosition(from);
-		Input.FeedMouseButton(0, true);
-		EngineLoop.Run(0.1f);
-		for (int i = 1; i <= 5; ++i)
-		{
-			Input.FeedMousePosition(Vector3.Lerp(from, to, i / 5f));
-			EngineLoop.Step();
-		}
-		Input.FeedMouseButton(0, false);
-		EngineLoop.Run(0.1f);
+		BattleTests.Pull(unit, BattleTests.NearestMob(unit).CenterPosition, 2f);
 	}
 
 	/// <summary>
