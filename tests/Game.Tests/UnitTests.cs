@@ -196,7 +196,7 @@ public class UnitTests
 		run.Do("tap ui_popup_unit_upgrade_check/OnPopupOk", "wait 1");
 		Assert.Equal("+400", Text("ui_material_unit/ui_exp"));
 		Assert.Equal("200", Text("ui_material_unit/ui_coin"));
-		run.Do("tap ui_material_unit/btn_upgrade", "tap ui_popup_OkCancel/OnPopupOk", "wait 3", "tap enchant_character/OnAnimationEnd", "wait 2");
+		run.Do("tap ui_material_unit/btn_upgrade", "tap ui_popup_OkCancel/OnPopupOk", "wait 5");
 
 		// The result shown (success_01 to 03) is the experience factor the server rolled.
 		int factor = Enumerable.Range(1, 3).First(i => GameRun.Shows("ui_popup_enchant_ani/success/success_0" + i));

@@ -57,7 +57,7 @@ namespace UnityEngine
             {
                 if (enabledValue == value) return;
                 enabledValue = value;
-                if (awakened && go.activeInHierarchy) EngineLoop.Call(this, value ? "OnEnable" : "OnDisable");
+                if (awakened && go.activeInHierarchy) EngineLoop.EnabledChanged(this, value);
             }
         }
 

@@ -258,6 +258,14 @@ namespace UnityEngine
             if (b != null) pendingStart.Add(b);
         }
 
+        /// A behaviour switched on or off: OnEnable (and, if it never started, Start before its first
+        /// Update) or OnDisable.
+        internal static void EnabledChanged(Behaviour b, bool enabled)
+        {
+            Call(b, enabled ? "OnEnable" : "OnDisable");
+            if (enabled && !b.started) pendingStart.Add(b);
+        }
+
         internal static void ActivationChanged(List<GameObject> tree, List<bool> before)
         {
             for (int i = 0; i < tree.Count; ++i)
