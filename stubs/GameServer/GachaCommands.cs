@@ -19,7 +19,8 @@ namespace GameServerStub
 			Add("EX_GACHA_PRIMIUMGACHA_FOR_TUTORIAL", true, c =>
 			{
 				TutorialStep(c);
-				return Draw(c, PremiumPool(), 0, 0);
+				// No SSR: the enchant lesson's focus stands on the stage's two SSR units, first in grade order.
+				return Draw(c, PremiumPool().Where(p => p.Key.grade < CharacterGrade.SSR).ToList(), 0, 0);
 			});
 			Add("EX_GACHA_FRIEND", true, c => Draw(c, FriendPool(), 0, UIGNBGacha.GachaCostFriend));
 			Add("EX_GACHA_CUSTUMGACHA", true, c =>

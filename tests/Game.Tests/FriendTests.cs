@@ -3,13 +3,8 @@ using GameServerStub;
 using UnityEngine;
 using Xunit;
 
-public class FriendTests : System.IDisposable
+public class FriendTests
 {
-	// The sort settings are the game's statics: what a test sets is put back.
-	readonly UnitSortMode mode = UIPopupUnitSort.SortMode;
-	readonly UnitSortBy by = UIPopupUnitSort.SortBy;
-	public void Dispose() { UIPopupUnitSort.SortMode = mode; UIPopupUnitSort.SortBy = by; }
-
 	static string Text(string key) { return DataManager.Instance.GetGameText(key); }
 	static string Label(string path) { return GameRun.Find<UILabel>(path).text; }
 

@@ -30,6 +30,12 @@ public sealed class GameRun
 	public GameRun(string dataRoot = null, string serverUrl = null)
 	{
 		EngineLoop.Reset();
+		// The sort settings live for the app's run: a new start has them at their start.
+		UIPopupUnitSort.SortMode = UnitSortMode.Level;
+		UIPopupUnitSort.SortBy = UnitSortBy.OrderByDescending;
+		UIPopupUnitSort.SortElementBitMask = UnitSortElement.ALL;
+		UIPopupUnitSort.SortGradeBitMask = UnitSortGrade.ALL;
+		UIPopupUnitSort.IS_HOID = UIPopupUnitSort.IS_SETTING_UNIT = UIPopupUnitSort.IS_MATERIAL = false;
 		DataRoot = dataRoot ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		EngineLoop.DataRoot = DataRoot;
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl ?? Server.Url);

@@ -104,9 +104,6 @@ public class TutorialTests
 	[Fact]
 	public void ANewAccountPlaysTheTutorialFromThePrologueThroughEveryLessonToItsEnd()
 	{
-		UIPopupUnitSort.SortBy = UnitSortBy.OrderByDescending;
-		UIPopupUnitSort.SortElementBitMask = UnitSortElement.ALL;
-		UIPopupUnitSort.SortGradeBitMask = UnitSortGrade.ALL;
 		// Another player, for the helper list.
 		GameServerStub.Account mentor = new GameServerStub.Account { Oid = GameRun.Server.State.NextUserOid++, Nickname = "TMentor" };
 		mentor.Units.Add(new ApiUserUnit { unit_oid = GameRun.Server.State.NextUnitOid++, user_oid = mentor.Oid, unit_id = 100120002, unit_level = 1 });

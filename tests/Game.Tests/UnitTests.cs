@@ -10,13 +10,9 @@ public class UnitTests
 {
 	static DataManager Data { get { return DataManager.Instance; } }
 
-	/// A new account, its units given by setup, in the unit hub (the sort settings back to their start).
+	/// A new account, its units given by setup, in the unit hub.
 	static GameRun Hub(string nick, Action<Account> setup = null)
 	{
-		UIPopupUnitSort.SortMode = UnitSortMode.Level;
-		UIPopupUnitSort.SortBy = UnitSortBy.OrderByDescending;
-		UIPopupUnitSort.SortElementBitMask = UnitSortElement.ALL;
-		UIPopupUnitSort.SortGradeBitMask = UnitSortGrade.ALL;
 		GameRun run = GameRun.InLobby(nick, setup);
 		return run.Do("wait 2", "tap ui_popup_notice/btn_ok", "tap ui_popup_attendance/btn_ok", "tap tab_unit", "wait 1");
 	}
