@@ -265,12 +265,7 @@ namespace GameServerStub
 			Require(!acc.AchievementsDone.Contains(oid), ApiErrorType.AlreadyRequest, "That reward was already received.");
 			Require(acc.Count(a.Counter) >= a.Goal, ApiErrorType.ImpossibleRequest, "That achievement is not complete yet.");
 			acc.AchievementsDone.Add(oid);
-			List<ApiUserUnit> units = new List<ApiUserUnit>();
-			GiveReward(acc, a.RewardKind, a.RewardValue, units);
-			JObject reply = AchievementTbl(acc);
-			reply["user_tbl"] = UserTbl(acc);
-			reply["unit_tbl"] = UnitList(units);
-			return reply;
+			return Reward(acc, a, AchievementTbl);
 		}
 
 		JObject WeeklyReward(Call c)
@@ -282,9 +277,15 @@ namespace GameServerStub
 			Require(!acc.WeeklyDone.Contains(WeeklyKey(a)), ApiErrorType.AlreadyRequest, "That reward was already received.");
 			Require(acc.Count(WeeklyCounter(a.Counter, Now)) >= a.Goal, ApiErrorType.ImpossibleRequest, "That achievement is not complete yet.");
 			acc.WeeklyDone.Add(WeeklyKey(a));
+			return Reward(acc, a, WeeklyTbl);
+		}
+
+		/// <summary>Gives the achievement's reward; the reply is the list the table gives after it, the user and the units given.</summary>
+		JObject Reward(Account acc, Achievement a, Func<Account, JObject> table)
+		{
 			List<ApiUserUnit> units = new List<ApiUserUnit>();
 			GiveReward(acc, a.RewardKind, a.RewardValue, units);
-			JObject reply = WeeklyTbl(acc);
+			JObject reply = table(acc);
 			reply["user_tbl"] = UserTbl(acc);
 			reply["unit_tbl"] = UnitList(units);
 			return reply;

@@ -88,7 +88,7 @@ namespace GameServerStub
 			List<JToken> rooms = new List<JToken>();
 			foreach (Room room in State.Rooms.Values.Where(r => r.ChannelId == channel && r.Password == password && !r.Started && r.Players.Count < MaxRoomPlayers))
 			{
-				ApiMultiRoomPlayer owner = room.Players.Find(p => p.player_oid == room.Owner) ?? room.Players[0];
+				ApiMultiRoomPlayer owner = room.OwnerPlayer;
 				ApiMultiRoomListInfo info = new ApiMultiRoomListInfo();
 				info.roomowner_oid = room.Owner;
 				info.owner_nickname = owner.player_nickname;

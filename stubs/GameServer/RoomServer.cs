@@ -152,7 +152,7 @@ namespace GameServerStub
 		/// <summary>The room as RoomJoin_Ack carries it: the players in it on this server, the owner first.</summary>
 		MultiGameRoomStruct RoomInfo(Room room)
 		{
-			ApiMultiRoomPlayer owner = room.Players.Find(p => p.player_oid == room.Owner) ?? room.Players[0];
+			ApiMultiRoomPlayer owner = room.OwnerPlayer;
 			MultiGameRoomStruct info = new MultiGameRoomStruct();
 			info.RoomOwner_oid = owner.player_oid;
 			info.RoomOwner_Nickname = owner.player_nickname;

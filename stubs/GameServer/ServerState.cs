@@ -136,6 +136,8 @@ namespace GameServerStub
 		public int ChannelId;
 		public int Password;
 		public readonly List<ApiMultiRoomPlayer> Players = new List<ApiMultiRoomPlayer>();
+		/// <summary>The owner's entry, or the first player's while the owner has none.</summary>
+		public ApiMultiRoomPlayer OwnerPlayer { get { return Players.Find(p => p.player_oid == Owner) ?? Players[0]; } }
 		/// <summary>The rounds and loot drawn at the first game start, the same for every player.</summary>
 		public GameRun Drawn;
 		public bool Started;
