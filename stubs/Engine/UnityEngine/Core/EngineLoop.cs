@@ -281,11 +281,11 @@ namespace UnityEngine
                     if (now)
                     {
                         if (!c.awakened) Wake(c);
-                        else if (b != null && b.enabled) { Call(b, "OnEnable"); if (!b.started) pendingStart.Add(b); }
+                        else if (b != null && b.enabled) EnabledChanged(b, true);
                     }
                     else if (c.awakened)
                     {
-                        if (b != null && b.enabled) Call(b, "OnDisable");
+                        if (b != null && b.enabled) EnabledChanged(b, false);
                         if (c is MonoBehaviour) StopCoroutines((MonoBehaviour)c, x => true);
                     }
                 }
