@@ -82,7 +82,8 @@ public class MainGNBScene : MonoBehaviour
 			return;
 		}
 
-		UIPopupBase exitPopup = UIPopupExitGameConfirm.Push();
+		UIPopupBase exitPopup = UIPopupBase.Push(UIPopupPrefab.OkCancel);
+		exitPopup.PopupText = Singleton<AppManager>.Instance.GetSystemText("game_exit_question");
 		exitPopup.onPopupMessage = delegate(UIPopupBase popupBase)
 		{
 			UIPopupBase.Pop(popupBase);

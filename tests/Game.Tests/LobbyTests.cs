@@ -46,12 +46,12 @@ public class LobbyTests
 		}
 
 		run.Do("back");
-		Assert.True(GameRun.Shows("ui_popup_exit_game_confirm"));
-		run.Do("tap ui_popup_exit_game_confirm/OnPopupCancel");
-		Assert.False(GameRun.Shows("ui_popup_exit_game_confirm"));
+		Assert.Equal("Quit the game?", UIPopupBase.CurrentPopup().PopupText);
+		run.Do("tap ui_popup_OkCancel/OnPopupCancel");
+		Assert.False(GameRun.Shows("ui_popup_OkCancel"));
 		Assert.True(GameRun.Shows("ui_gnb_main"));
 		Assert.False(EngineLoop.QuitRequested);
-		run.Do("back", "tap ui_popup_exit_game_confirm/OnPopupOk");
+		run.Do("back", "tap ui_popup_OkCancel/OnPopupOk");
 		Assert.True(EngineLoop.QuitRequested);
 	}
 

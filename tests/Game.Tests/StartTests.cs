@@ -31,7 +31,9 @@ public class StartTests
 		// The code's nickname pattern refuses one letter: no confirmation is asked.
 		Assert.True(GameRun.Shows("ui_popup_nickname"));
 		Assert.False(GameRun.Shows("ui_popup_common_OkCancel"));
-		run.Do("type ui_popup_nickname/popupText Hero", "tap ui_popup_nickname/OnPopupOk", "tap ui_popup_common_OkCancel/OnPopupOk");
+		run.Do("type ui_popup_nickname/popupText Hero", "tap ui_popup_nickname/OnPopupOk");
+		Assert.Contains("Hero", UIPopupBase.CurrentPopup().PopupText);
+		run.Do("tap ui_popup_common_OkCancel/OnPopupOk");
 
 		// A new account's tutorial starts in the Prologue scene; the lobby comes after it.
 		Assert.True(run.UntilScene("Prologue"));
