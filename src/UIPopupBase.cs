@@ -37,6 +37,7 @@ public class UIPopupBase : MonoBehaviour
 		{ "ui_popup_unit_detail_friend", typeof(UIPopupUnitDetail) },
 		{ "ui_popup_unit_detail_small", typeof(UIPopupUnitDetail) },
 		{ "ui_popup_unit_friend_sort", typeof(UIPopupUnitSort) },
+		{ "ui_popup_unit_book_sort", typeof(UIPopupUnitSort) },
 		{ "ui_popup_game_revive_waiting", typeof(UIPopupExitGameConfirm) },
 		{ "ui_popup_restore_id", typeof(UIPopupCommonTitle) },
 	};

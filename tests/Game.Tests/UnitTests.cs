@@ -5,7 +5,7 @@ using GameServerStub;
 using UnityEngine;
 using Xunit;
 
-/// Issues 5 and 6: the unit hub's screens, driven as the player taps them.
+/// Issues 5, 6 and 20: the unit hub's screens, driven as the player taps them.
 public class UnitTests
 {
 	static DataManager Data { get { return DataManager.Instance; } }
@@ -316,6 +316,38 @@ public class UnitTests
 		Assert.Equal(GameText("insufficient_material"), Text("ui_overlevel_upgrade/ui_material_unit/btn_upgrade/Label"));
 		Assert.Equal(10000, acc.Gold);
 		Assert.Equal(0, acc.Unit(r).level_upgrade);
+	}
+	#endregion
+
+	#region issue 20
+	/// The book's shown cells, in their order.
+	static UIUnitSlot[] Book()
+	{
+		return UnityEngine.Object.FindObjectsOfType<UIUnitSlot>().Where(s => s.gameObject.activeInHierarchy && s.GetComponent<UIReuseCell>() != null)
+			.OrderBy(s => s.GetComponent<UIReuseCell>().Index).ToArray();
+	}
+
+	static UIUnitSlot BookSlot(int charId) { return Book().First(s => s.userCharacter.char_id == charId); }
+	static string Frame(int charId) { return BookSlot(charId).transform.FindChild("ui_slot_frame").GetComponent<UISprite>().spriteName; }
+
+	[Fact]
+	public void UnitBookFramesTheOwnedUnitsMarksTheRestAndFiltersByElement()
+	{
+		GameRun run = Hub("UBook");
+		run.Do("tap ui_gnb_unit/btn_group/btn_05", "wait 1", "tap ui_collection/btn_group/btn_00", "wait 1");
+		Assert.Equal(Data.GetExCharacterList().Where(c => c.collection_visible != 0).Select(c => c.char_id), Book().Select(s => s.userCharacter.char_id));
+		// Jun is a starting unit; Kai is not owned, and his cell opens nothing.
+		Assert.Equal("unit book_frame", Frame(100210001));
+		Assert.Equal("unit book_none", Frame(100320004));
+		run.Do("tap ui_unit_book/ui_list/ui_scroll/contents/" + BookSlot(100320004).name);
+		Assert.False(GameRun.Shows("ui_popup_unit_detail"));
+		run.Do("tap ui_unit_book/ui_list/ui_scroll/contents/" + BookSlot(100210001).name);
+		Assert.Equal("Jun", Text("ui_popup_unit_detail/ui_content/unit_name"));
+
+		// Element button 1 is FIRE.
+		run.Do("tap ui_popup_unit_detail/btn_close", "tap btn_sort", "tap group_element/btn_check01", "tap btn_change");
+		Assert.Equal(Data.GetExCharacterList().Count(c => c.collection_visible != 0 && c.element == CharacterElement.FIRE), Book().Length);
+		Assert.True(Book().All(s => s.userCharacter.property == CharacterElement.FIRE));
 	}
 	#endregion
 }
