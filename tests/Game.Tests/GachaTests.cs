@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -15,44 +17,61 @@ public class GachaTests
 	static string Label(string path) { return GameRun.Find<UILabel>(path).text; }
 
 	/// <summary>
-	/// The gate's clip ends a draw with its animation events; the animator stand-in plays no clip,
-	/// so they are called as the clip calls them, the colour reversal only where it was chosen.
+	/// One draw: its popup's taps, then the gate, which waits for the user's pull; its clip's events
+	/// lead to the drawn units' illustrations and then their list, each unit at the grade the server
+	/// gave it (a colour reversal shows the unit a grade low only inside the clip). Gives the gate's animator.
 	/// </summary>
-	static void OpenGate(GameRun run)
-	{
-		Assert.True(run.Until(() => GameRun.Shows("ui_popup_gacha")));
-		Animator gate = GameRun.Find<Animator>("ui_popup_gacha");
-		run.Do("drag ui_popup_gacha/UserInteraction 0 -200", "tap ui_popup_gacha/SetTunnelColor");
-		if (gate.GetBool("Reversal")) run.Do("tap ui_popup_gacha/ReversalUnitColor");
-		run.Do("tap ui_popup_gacha/ResultUnitColor", "tap ui_popup_gacha/FullMarkCheck", "tap ui_popup_gacha/GachaIllustPopup");
-	}
-
-	/// <summary>One draw: its popup's taps, the gate, the drawn unit's illustration, then the list.</summary>
-	static void Draw(GameRun run, params string[] taps)
+	static Animator Draw(GameRun run, params string[] taps)
 	{
 		int units = Account(run).Units.Count;
 		run.Do(taps);
-		OpenGate(run);
-		Assert.Equal(units + 1, Account(run).Units.Count);
-		UserCharacter drawn = DataManager.Instance.GetUserCharacter(Account(run).Units[units].unit_oid);
-		Assert.Equal(drawn.Origin.grade, drawn.grade);
-		Assert.Equal(drawn.name, Label("ui_popup_gacha_illust/ui_box/ui_name"));
-		Assert.Equal(ResourceHelper.LoadCharacterImage(drawn.resImage), GameRun.Find<UITexture>("ui_popup_gacha_illust/ui_illust").mainTexture);
-		run.Do("tap ui_popup_gacha_illust");
-		Assert.Same(drawn, GameRun.Find<UIUnitSlot>("ui_popup_gachalist/ui_scroll/contents/ui_unit_slot").userCharacter);
+		Assert.True(run.Until(() => GameRun.Shows("ui_popup_gacha")));
+		Animator gate = GameRun.Find<Animator>("ui_popup_gacha");
+		run.Do("wait 5");
+		Assert.False(GameRun.Shows("ui_popup_gacha_illust"));
+		run.Do("drag ui_popup_gacha/UserInteraction 0 -300", "wait 5");
+		Assert.False(GameRun.Shows("ui_popup_gacha"));
+		List<ApiUserUnit> given = Account(run).Units.Skip(units).ToList();
+		Assert.NotEmpty(given);
+		foreach (ApiUserUnit unit in given)
+		{
+			UserCharacter drawn = DataManager.Instance.GetUserCharacter(unit.unit_oid);
+			Assert.Equal(GameRun.Server.Tables.Character(unit.unit_id).grade, drawn.grade);
+			Assert.Equal(drawn.name, Label("ui_popup_gacha_illust/ui_box/ui_name"));
+			Assert.Equal(SpriteNameHelper.GetGradeNameBig(drawn.grade), GameRun.Find<UISprite>("ui_popup_gacha_illust/ui_box/ui_grade").spriteName);
+			Assert.Equal(ResourceHelper.LoadCharacterImage(drawn.resImage), GameRun.Find<UITexture>("ui_popup_gacha_illust/ui_illust").mainTexture);
+			run.Do("tap ui_popup_gacha_illust");
+		}
+		Transform list = GameRun.Find<Transform>("ui_popup_gachalist/ui_scroll/contents");
+		Assert.Equal(given.Count, list.childCount);
+		for (int i = 0; i < given.Count; i++)
+		{
+			UIUnitSlot slot = list.GetChild(i).GetComponent<UIUnitSlot>();
+			Assert.Same(DataManager.Instance.GetUserCharacter(given[i].unit_oid), slot.userCharacter);
+			Assert.Equal(SpriteNameHelper.GetSlotFlameName(GameRun.Server.Tables.Character(given[i].unit_id).grade), slot.transform.FindChild("ui_slot_frame").GetComponent<UISprite>().spriteName);
+		}
 		run.Do("tap ui_popup_gachalist/OnPopupCancel");
 		if (GameRun.Shows("ui_popup_new_novel")) run.Do("tap ui_popup_new_novel/OnPopupOk");
 		Assert.False(GameRun.Shows("ui_popup_gachalist") || GameRun.Shows("ui_popup_gacha"));
+		return gate;
 	}
 
 	[Fact]
 	public void EachDrawTakesItsCostAndShowsTheUnitItAdds()
 	{
-		GameRun run = GameRun.InLobby("Summoner");
+		GameRun run = GameRun.InLobby("Summoner", a => a.Cash = 60);
 		run.Do("tap tab_gacha");
 		Draw(run, "tap ui_premium_gacha/btn_single", "tap ui_popup_primium/OnPopupOk");
-		Assert.Equal(5, Account(run).Cash);
-		Draw(run, "tap ui_event_gacha/btn_single", "tap ui_popup_primium/OnPopupOk");
+		Assert.Equal(55, Account(run).Cash);
+		// The event draw gives SR and up; a seed whose first roll is one of the 30 in 100 has the gate reverse the colour.
+		int seed = 0;
+		for (UnityEngine.Random.seed = seed; UnityEngine.Random.Range(1, 101) > UIPopupGacha.ReversalRate; UnityEngine.Random.seed = ++seed) { }
+		UnityEngine.Random.seed = seed;
+		Assert.True(Draw(run, "tap ui_event_gacha/btn_single", "tap ui_popup_primium/OnPopupOk").GetBool("Reversal"));
+		Assert.Equal(50, Account(run).Cash);
+		int units = Account(run).Units.Count;
+		Draw(run, "tap ui_premium_gacha/btn_multi", "tap ui_popup_primium/OnPopupOk");
+		Assert.Equal(units + 10, Account(run).Units.Count);
 		Assert.Equal(0, Account(run).Cash);
 		Assert.Equal(0, (int)AppManager.Instance.userInfo.cash);
 		Draw(run, "tap ui_friend_gacha/btn_gacha", "tap ui_popup_friendgacha/OnPopupOk");

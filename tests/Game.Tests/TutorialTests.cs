@@ -154,9 +154,7 @@ public class TutorialTests
 		Assert.True(Mode(TutorialManager.TutorialMode.GachaMode, run));
 		Assert.Equal(units + 1, acc.Units.Count);
 		long drawn = acc.Units.Last().unit_oid;
-		run.Do("drag ui_popup_gacha/UserInteraction 0 -200", "tap ui_popup_gacha/SetTunnelColor", "tap ui_popup_gacha/ReversalUnitColor",
-			"tap ui_popup_gacha/ResultUnitColor", "tap ui_popup_gacha/FullMarkCheck", "tap ui_popup_gacha/GachaIllustPopup", "tap ui_popup_gacha_illust",
-			"tap ui_popup_gachalist/OnPopupCancel");
+		run.Do("drag ui_popup_gacha/UserInteraction 0 -300", "wait 5", "tap ui_popup_gacha_illust", "tap ui_popup_gachalist/OnPopupCancel");
 		if (GameRun.Shows("ui_popup_new_novel")) run.Do("tap ui_popup_new_novel/OnPopupOk");
 		// Back on the main layer, the next mode's lesson begins.
 		Assert.True(Says(run, Word(TutorialManager.TutorialMode.TeamSettingMode, 1, 1)));
