@@ -1065,7 +1065,8 @@ public class DataManager : Singleton<DataManager>
 			if(stage == null)
 				continue;
 			stage.IsClear = true;
-			stage.ClearRank = list[i].stage_rank;
+			if(list[i].stage_rank > stage.ClearRank)
+				stage.ClearRank = list[i].stage_rank;
 		}
 		for(int i = 0; i < lockedAreaList.Count; ++i)
 			lockedAreaList[i].IsNewUnlock = lockedAreaList[i].IsUnlock;
@@ -1147,7 +1148,17 @@ public class DataManager : Singleton<DataManager>
 	public ApiClearGameLootData ClearLootData { get; set; }
 	public ApiBonusGameLootData BonusGameLootData { get; set; }
 	public List<ApiBonusGameLootData> BonusGameLootDataList { get; set; }
-	public ApiGameClearResult LastClearResult { get; set; }
+	ApiGameClearResult lastClearResult;
+	/// <summary>
+	/// The last game's clear; it also marks its stage cleared, as the login's list does.
+	/// </summary>
+	public ApiGameClearResult LastClearResult {
+		get { return lastClearResult; }
+		set {
+			lastClearResult = value;
+			SetClearStageList(new List<ApiClearStage> { new ApiClearStage { stage_id = value.stage_id, stage_rank = value.stage_clear_rank } });
+		}
+	}
 	public ApiChapterReward ChapterReward { get; set; }
 	public ApiRelationshipReward RelationshipReward { get; set; }
 

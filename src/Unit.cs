@@ -80,6 +80,9 @@ public class Unit : Entity
 		get { return userMaxHP; }
 		set {
 			userMaxHP = value;
+			// The zero a new team sum starts from is not sent: the HUD divides by its max.
+			if(userMaxHP == 0)
+				return;
 			GameEvent e = new GameEvent(GameEvent.GAME_EVENT_SET_USER_MAX_HP);
 			e.intParameter = userMaxHP;
 			GameEventManager.DispatchEvent(e);

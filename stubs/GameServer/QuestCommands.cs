@@ -192,15 +192,17 @@ namespace GameServerStub
 			return reply;
 		}
 
-		/// <summary>S within the stage's S-rank turns, A within half as many again, B within twice, else C.</summary>
+		/// <summary>The game's rule (GameManager.GetCurrentStageRank) on the clearing turn, one less
+		/// than the one-based count it sends: S below the stage's S-rank turns, A within 4 more, B
+		/// within 8 more, else C.</summary>
 		static StageRank RankFor(ExStageData stage, int turns)
 		{
-			int s = Math.Max(1, stage.sRankClearTurn);
-			if (turns <= s)
+			int turn = turns - 1;
+			if (turn < stage.sRankClearTurn)
 				return StageRank.S;
-			if (turns * 2 <= s * 3)
+			if (turn < stage.sRankClearTurn + 4)
 				return StageRank.A;
-			if (turns <= s * 2)
+			if (turn < stage.sRankClearTurn + 8)
 				return StageRank.B;
 			return StageRank.C;
 		}

@@ -160,28 +160,44 @@ public class BattleTests
 		Tap();
 		Assert.True(EngineLoop.RunUntil(() => shooter.feedbackData.UltimateCount == 1, 10f));
 
-		// Mobs take their turns; the first round clears and the second enters; the last clears.
+		// Mobs take their turns, and the team HP bar falls with their hits; the first round clears
+		// and the second enters; the last clears, on the tenth turn.
 		bool enemyTurn = false;
 		int round2Mobs = 0;
 		long mvp = 0;
+		float hitHP = -1f, hitBar = -1f;
 		PlayUntil(() =>
 		{
 			if (Application.loadedLevelName != "Game") return true;
 			enemyTurn |= State == GS.EnemyAttackState;
+			if (hitHP < 0f && Unit.UserHP < Unit.UserMaxHP)
+			{
+				hitHP = (float)Unit.UserHP / Unit.UserMaxHP;
+				hitBar = GameRun.Find<UIProgressBar>("uiUserHp/progressBarHpTop").value;
+			}
 			if (gm.data.currentRound == 2 && State == GS.ReadyState) round2Mobs = EntityManager.MobUnitList.Count;
-			if (State == GS.ExitState && mvp == 0) mvp = gm.GetMVPUnit().Uid;
+			if (State == GS.ExitState && mvp == 0)
+			{
+				mvp = gm.GetMVPUnit().Uid;
+				gm.data.currentTurn = 9;
+			}
 			return false;
 		});
 		Assert.True(enemyTurn);
+		Assert.True(hitHP > 0f && hitHP < 1f);
+		Assert.Equal(hitHP, hitBar, 2);
 		Assert.Equal(gm.data.gameDataList[1].mobEntryData.mobIdList.Count(id => id != 0), round2Mobs);
 		Assert.NotEqual(0, mvp);
 
-		// The clear is reported with the MVP, its rank is kept by the server, and the result scene
-		// shows the rank and the gains, then goes to the lobby.
+		// The clear is reported with the MVP, its rank (the HUD's at the tenth turn of a stage of
+		// six S-rank turns) is kept by the server, and the result scene shows the rank and the
+		// gains, then goes to the lobby.
 		Assert.Equal("GameResult", Application.loadedLevelName);
 		ApiGameClearResult result = DataManager.Instance.LastClearResult;
 		Assert.Equal(Stage, result.stage_id);
 		Assert.Equal(mvp, result.mvp_unit);
+		Assert.Equal(6, DataManager.Instance.GetStageDataById(Stage).sRankClearTurn);
+		Assert.Equal(StageRank.A, result.stage_clear_rank);
 		Assert.Equal(result.stage_clear_rank, GameRun.Server.State.Accounts[run.UserOid].Clears[Stage]);
 		Assert.False(GameSave.Exists());
 		run.Do("wait 3", "tap ui_game_result", "wait 3", "tap ui_game_result", "wait 3");
@@ -193,6 +209,14 @@ public class BattleTests
 		for (int i = 0; i < 3 && run.Until(() => UIPopupBase.CurrentPopup() != null || Application.loadedLevelName != "GameResult", 5f); ++i)
 			if (UIPopupBase.CurrentPopup() != null) run.Do("tap " + UIPopupBase.CurrentPopup().PopupTag + "/OnPopupOk");
 		Assert.True(run.UntilScene("MainGNB", 10f));
+		// The stage list shows the clear and its rank at once, and the next stage is open.
+		const string stages = "ui_stage/ui_scroll/ui_grid/";
+		Assert.True(run.Until(() => GameRun.Shows("ui_gnb_main")));
+		run.Do("tap ui_gnb_main/OnClickGamePlay", "tap ui_game_play_mode/ui_mode/btn_single",
+			"tap ui_game_play_mode/ui_type/btn_standard", "wait 0.5", "tap ui_chapter/ui_scroll/ui_grid/item_00", "wait 0.5");
+		Assert.Equal("quest_icon_clear", GameRun.Find<UISprite>(stages + "item_00/ui_new").spriteName);
+		Assert.Equal(SpriteNameHelper.GetStageRankNameSmall(result.stage_clear_rank), GameRun.Find<UISprite>(stages + "item_00/ui_stage_rank/ui_rank").spriteName);
+		Assert.True(GameRun.Shows(stages + "item_01"));
 		Assert.Equal(errors, EngineLoop.Errors.Count);
 	}
 
