@@ -391,7 +391,7 @@ public class BattleTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(GS.UserTurnState, State);
 
-		run.Do("tap Game/OnClickMenu", "tap ui_popup_pause/OnPopupCancel", "tap ui_popup_exit_game_confirm/OnPopupOk");
+		run.Do("tap Game/uiMenuButton", "tap ui_popup_pause/OnPopupCancel", "tap ui_popup_exit_game_confirm/OnPopupOk");
 		Assert.True(run.UntilScene("MainGNB"));
 		Assert.Null(GameRun.Server.State.Accounts[run.UserOid].Playing);
 		Assert.False(GameSave.Exists());

@@ -115,12 +115,14 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void OptionsSwitchPushAndSoundAndAreKeptAfterARestart()
+	public void OptionsSwitchPushSoundAndProductionAndAreKeptAfterARestart()
 	{
 		GameRun run = Lobby("Options");
 		run.Do("tap ui_gnb_bottom/tab_menu", "tap ui_gnb_menu/OnClickButton01", "tap ui_menu_option/OnClickButton00",
 			"drag ui_option_sound/sound/thumb -100 0", "tap ui_option_sound/btn_ok", "tap ui_menu_option/OnClickButton02",
-			"tap ui_option_game/btn_group/btn_00", "tap ui_option_game/btn_group/btn_01", "tap ui_option_game/btn_ok");
+			"tap ui_option_game/btn_group/btn_00", "tap ui_option_game/btn_group/btn_01", "tap ui_option_game/btn_ok",
+			"tap ui_menu_option/OnClickButton01", "tap ui_option_production/btn_group/btn_00", "tap ui_option_production/btn_group/btn_03",
+			"tap ui_option_production/btn_ok");
 		Assert.False(Account(run).Push);
 
 		run = Ready(new GameRun(run.DataRoot).TapTitle());
@@ -133,6 +135,10 @@ public class MenuTests
 		run.Do("tap ui_option_sound/btn_ok", "tap ui_menu_option/OnClickButton02");
 		Assert.True(GameRun.Find<UIToggle>("ui_option_game/btn_group/btn_00").value);
 		Assert.False(GameRun.Find<UIToggle>("ui_option_game/btn_group/btn_01").value);
+		Assert.True(AppManager.Instance.UpgradeSkip && AppManager.Instance.MutationSkip && !AppManager.Instance.OverLevelSkip);
+		run.Do("tap ui_option_game/btn_ok", "tap ui_menu_option/OnClickButton01");
+		Assert.Equal(new[] { true, false, false, true }, new[] { "00", "01", "02", "03" }.Select(n => GameRun.Find<UIToggle>("ui_option_production/btn_group/btn_" + n).value));
+		Assert.Empty(EngineLoop.Errors);
 	}
 
 	[Fact]

@@ -6,8 +6,11 @@ using Xunit;
 /// <summary>
 /// Issue 13: the stories (novels), the Prologue scene and the new player's tutorial.
 /// </summary>
-public class TutorialTests
+public class TutorialTests : System.IDisposable
 {
+	/// <summary>Each test fails on an error the engine logged on its way.</summary>
+	public void Dispose() { Assert.Empty(EngineLoop.Errors); }
+
 	const string Npc = "ui_tutorial/ui_npc_window/ui_npc_desc";
 	/// <summary>The tap on the screen that the guide waits for after a line.</summary>
 	const string Next = "tap ui_tutorial/ui_panel_bg/ui_background";
@@ -187,12 +190,13 @@ public class TutorialTests
 		Assert.True(run.UntilScene("Game"));
 		Assert.Equal(DataManager.Instance.GetUserHelperList()[0].friend_oid, acc.Playing.HelperOid);
 		Assert.True(run.Until(() => GameManager.Instance != null && (GameManager.GameState)GameManager.Instance.CurrentState == GameManager.GameState.UserTurnState));
-		run.Do("tap Game/OnClickMenu", "tap ui_popup_pause/OnPopupCancel", "tap ui_popup_exit_game_confirm/OnPopupOk");
+		run.Do("tap Game/uiMenuButton", "tap ui_popup_pause/OnPopupCancel", "tap ui_popup_exit_game_confirm/OnPopupOk");
 		Assert.True(run.UntilScene("MainGNB"));
 		Assert.True(Says(run, Word(TutorialManager.TutorialMode.MainSceneMode, 1, 1)));
 		Lead(run, () => Mode(TutorialManager.TutorialMode.MainSceneMode, run));
 		Assert.True(run.Until(() => !GameRun.Shows("ui_tutorial")));
 		Assert.False(DataManager.Instance.IsTutorialMode);
+		Assert.Empty(EngineLoop.Errors);
 
 		// A restart shows no guide.
 		run = new GameRun(run.DataRoot).TapTitle();

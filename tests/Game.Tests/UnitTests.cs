@@ -102,7 +102,10 @@ public class UnitTests
 	{
 		GameRun run = Hub("ULock");
 		long jun = Acc(run).Units.First(u => u.unit_id == 100210001).unit_oid;
-		Steps(run, "tap ui_gnb_unit/btn_group/btn_06", "wait 1", jun);
+		run.Do("tap ui_gnb_unit/btn_group/btn_06", "wait 1");
+		// A cell shows a marker only where the slot sets one: none on Jun before its lock.
+		Assert.DoesNotContain(new[] { "ui_slot_frame/ui_unlock", "ui_noti_used", "ui_ban", "ui_same" }, m => GameRun.Shows(Cell(jun) + "/" + m));
+		Steps(run, jun);
 		Assert.Equal("Jun", Text("ui_popup_unit_detail/ui_content/unit_name"));
 		run.Do("tap ui_popup_unit_detail/btn_zoom");
 		Assert.Equal("Jun", Text("ui_popup_unit_illust/panel_image/ui_name"));

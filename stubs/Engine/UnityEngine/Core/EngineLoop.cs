@@ -180,7 +180,8 @@ namespace UnityEngine
             Time.levelLoadTime = Time.time;
             // What the scene holds, where a job needs it: Resources/scenes/<name>.json,
             // { "roots": { "<name>": <prefab node, as in PrefabFile> } }; a root named after the scene
-            // is the scene's root, with its children (the root component's inspector slots).
+            // is the scene's root, with its children (the root component's inspector slots) and, where
+            // its buttons call it, the root component itself.
             GameObject root = null;
             string content = System.IO.Path.Combine(ResourcesRoot, "scenes", name + ".json");
             if (System.IO.File.Exists(content))
@@ -198,8 +199,8 @@ namespace UnityEngine
                 root.isPlaceholder = true;
             }
             Type rootType;
-            if (Scenes.TryGetValue(name, out rootType) && rootType != null) root.AddComponent(rootType);
-            else Debug.LogWarning("Scene '" + name + "' has no root component in the scene table.");
+            if (!Scenes.TryGetValue(name, out rootType) || rootType == null) Debug.LogWarning("Scene '" + name + "' has no root component in the scene table.");
+            else if (root.GetComponent(rootType, false) == null) root.AddComponent(rootType);
         }
 
         // ---------------------------------------------------------------- objects

@@ -115,8 +115,18 @@ namespace UnityEngine
         internal Component GetComponent(Type type, bool makeOnPlaceholder)
         {
             foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            if (makeOnPlaceholder && isPlaceholder && CanMake(type)) return AddComponent(type);
+            if (makeOnPlaceholder && Makes(type)) return AddComponent(type);
             return null;
+        }
+
+        /// A placeholder makes what it lacks, but no second class of one of the game's base classes
+        /// beside the one it holds (no other popup on a popup): the code never builds such an object.
+        bool Makes(Type type)
+        {
+            if (!isPlaceholder || !CanMake(type)) return false;
+            for (Type b = type.BaseType; b.Assembly != typeof(GameObject).Assembly; b = b.BaseType)
+                if (GetComponent(b, false) != null) return false;
+            return true;
         }
 
         internal static bool CanMake(Type type)
@@ -138,7 +148,7 @@ namespace UnityEngine
             List<T> found = new List<T>();
             transform.CollectComponents(found, includeInactive, true);
             if (found.Count > 0) return found[0];
-            if (isPlaceholder && CanMake(typeof(T))) return (T)(object)AddComponent(typeof(T));
+            if (Makes(typeof(T))) return (T)(object)AddComponent(typeof(T));
             return default(T);
         }
 

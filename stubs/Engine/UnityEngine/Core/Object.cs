@@ -172,7 +172,8 @@ namespace UnityEngine
             return copy ?? e;
         }
 
-        static void Remap(Component c, Dictionary<Object, Object> map)
+        /// A component's fields, or a struct's of the game's (pointed at its copies inside).
+        static void Remap(object c, Dictionary<Object, Object> map)
         {
             for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
             {
@@ -197,6 +198,11 @@ namespace UnityEngine
                         IList l = (IList)Activator.CreateInstance(v.GetType());
                         foreach (object e in (IList)v) l.Add(e is Object && map.TryGetValue((Object)e, out mapped) ? mapped : RemapInside(e, map));
                         f.SetValue(c, l);
+                    }
+                    else if (SerializedFields.IsGameStruct(f.FieldType))
+                    {
+                        Remap(v, map);
+                        f.SetValue(c, v);
                     }
                 }
             }

@@ -74,7 +74,7 @@ namespace UnityEngine
             return null;
         }
 
-        static bool IsGameStruct(Type type)
+        internal static bool IsGameStruct(Type type)
         {
             return type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.IsSerializable && type.Namespace != "UnityEngine" && type.Namespace != "System";
         }
