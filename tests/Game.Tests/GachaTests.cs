@@ -75,18 +75,9 @@ public class GachaTests
 		Assert.Equal(0, Account(run).Cash);
 		Assert.Equal(0, (int)AppManager.Instance.userInfo.cash);
 		// The friend draw's multi button draws as many as the points pay for: two, each shown, then the list.
-		int units = Account(run).Units.Count;
-		run.Do("tap ui_friend_gacha/btn_gacha", "tap ui_popup_friendgacha/btn_multi");
-		OpenGate(run);
+		units = Account(run).Units.Count;
+		Draw(run, "tap ui_friend_gacha/btn_gacha", "tap ui_popup_friendgacha/btn_multi");
 		Assert.Equal(units + 2, Account(run).Units.Count);
-		for (int i = 0; i < 2; i++)
-		{
-			Assert.Equal(DataManager.Instance.GetUserCharacter(Account(run).Units[units + i].unit_oid).name, Label("ui_popup_gacha_illust/ui_box/ui_name"));
-			run.Do("tap ui_popup_gacha_illust");
-		}
-		Assert.Equal(2, GameRun.Find<UIGrid>("ui_popup_gachalist/ui_scroll/contents").transform.childCount);
-		run.Do("tap ui_popup_gachalist/OnPopupCancel");
-		if (GameRun.Shows("ui_popup_new_novel")) run.Do("tap ui_popup_new_novel/OnPopupOk");
 		Assert.Equal(0, Account(run).FriendPoint);
 		Assert.Equal("0", Label("ui_friend_gacha/friendpoint"));
 		Assert.Equal(Account(run).Units.Count, DataManager.Instance.GetUserCharacterList().Count);
