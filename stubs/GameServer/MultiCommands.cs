@@ -1,5 +1,6 @@
 // Stand-in for the game server's multiplayer commands: room create, list and join (the room server
-// itself is another stand-in), multi game start and end, failed stage and resurrection.
+// itself is another stand-in), multi game start and end, failed stage and resurrection (the host's
+// reach the others of its room).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +25,8 @@ namespace GameServerStub
 			Add("EX_MULTI_GAME_END", true, MultiGameEnd);
 			Add("EX_SET_FAILED_STAGE_MULTI", true, c =>
 			{
+				SendFromHost(c.User.Oid, RoomJsonDataType.RoomJsonData_GameEnd,
+					JsonHelper.SerializeObjectWithCompression<RoomJsonDataGameEnd>(new RoomJsonDataGameEnd { exitType = c.Int("quest_judge") }));
 				CloseRoomSession(c.User.Oid);
 				LeaveRooms(c.User);
 				c.User.Playing = null;
@@ -33,6 +36,7 @@ namespace GameServerStub
 			{
 				Require(c.User.Playing != null && c.User.Playing.Multi, ApiErrorType.NotExistsGame, "No game to continue.");
 				SpendCash(c.User, ReviveCost);
+				SendFromHost(c.User.Oid, RoomJsonDataType.RoomJsonData_GameRevive, null);
 				return new JObject { { "user_tbl", UserTbl(c.User) } };
 			});
 		}

@@ -1,5 +1,6 @@
 // Stand-in for the room server (the multiplayer socket server): on SocketCommon's own accepter and
-// packets, on 127.0.0.1, it logs players in and relays the room packets between the players of a room.
+// packets, on 127.0.0.1, it logs players in and relays the room packets between the players of a room,
+// and sends the game server's word to a room.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -125,6 +126,26 @@ namespace GameServerStub
 		{
 			foreach (RoomSession t in sessions.Where(t => t.Oid == oid && t.RoomKey != null).ToList())
 				t.ForceShutdownSocket(0);
+		}
+
+		/// <summary>
+		/// The game server's word to a room (the room messages after the players' own codes): from the
+		/// room's owner, to the others in it.
+		/// </summary>
+		void SendFromHost(long oid, RoomJsonDataType type, string data)
+		{
+			Room room;
+			foreach (RoomSession s in sessions.Where(t => t.Oid == oid && t.RoomKey != null).ToList())
+			{
+				if (!State.Rooms.TryGetValue(s.RoomKey, out room) || room.Owner != oid)
+					continue;
+				foreach (RoomSession t in RoomSessions(s.RoomKey).Where(t => t != s))
+				{
+					RoomJsonData_Ack ack = new RoomJsonData_Ack();
+					ack.MakeRoomJsonData_Ack(oid, 0, 0, new RoomJson(type, data).Serialize());
+					Send(t, ack);
+				}
+			}
 		}
 
 		IEnumerable<RoomSession> RoomSessions(string key)

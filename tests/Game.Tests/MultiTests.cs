@@ -196,11 +196,11 @@ public class MultiTests
 		Assert.Equal(1L << 40, roomBack.PlayerList[1].RoomPlayer_Unit2.ultimateskill);
 	}
 
-	[Fact]
-	public void HostMakesARoomAGuestJoinsAndTheyPlayTheFirstTurns()
+	[Theory, InlineData(false), InlineData(true)]
+	public void HostMakesARoomAGuestJoinsAndTheyPlayTheFirstTurns(bool thenTheTeamFalls)
 	{
-		long g = NewAccount("Guestb");
-		GameRun run = GameRun.InLobby("Hostb", TopLevels);
+		long g = NewAccount(thenTheTeamFalls ? "Guestf" : "Guestb");
+		GameRun run = GameRun.InLobby(thenTheTeamFalls ? "Hostf" : "Hostb", TopLevels);
 		TopLevels(GameRun.Server.State.Accounts[g]);
 		ToPassword(run, true, "1234");
 		Until(() => DataManager.Instance.RoomCharacterList.Length == 1);
@@ -209,7 +209,7 @@ public class MultiTests
 		Api(g, "EX_ROOMJOIN", new { deck_oid = Deck(g), channel_id = 0, roompasswd = 1234, roomkey = key });
 		Guest guest = new Guest(g).Enter(key);
 		Until(() => DataManager.Instance.RoomCharacterList.Length == 2);
-		Assert.Equal("Guestb", DataManager.Instance.RoomCharacterList[1].NickName);
+		Assert.Equal(GameRun.Server.State.Accounts[g].Nickname, DataManager.Instance.RoomCharacterList[1].NickName);
 
 		// The host starts: the guest is sent to the loading scene, then given the battle's data.
 		run.Do("tap ui_multi_room_waiting/btn_start");
@@ -228,20 +228,24 @@ public class MultiTests
 		RoomJsonDataReady killed = new RoomJsonDataReady { userOid = g, code = (int)NetworkUser.NetworkUserStatusCode.KillStatus };
 		List<long> shots = new List<long>();
 		bool guestTurnDone = false;
+		// The guest's shot as its game sends it at the end of its move: the direction, then the
+		// team's HP and SP.
+		Action guestShoots = () =>
+		{
+			int[] sp = EntityManager.UserUnitList.Select(u => u.SP).ToArray();
+			RoomJsonReplay shot = new RoomJsonReplay { userOid = g, shootDirection = new Vector2Serialize(Vector3.up), hp = Unit.UserHP, sp = sp };
+			guest.SendJson(RoomJsonDataType.RoomJsonData_GameReplay_ToHost, shot, run.UserOid);
+			guest.SendJson(RoomJsonDataType.RoomJsonData_GameAttackEndData, new RoomJsonAttackEndData { hp = Unit.UserHP, sp = sp }, run.UserOid);
+			guest.SendJson(RoomJsonDataType.RoomJsonData_GameNetworkUserStatus, killed, run.UserOid);
+		};
+		Func<bool> guestsTurn = () => (GameManager.GameState)gm.CurrentState == GameManager.GameState.WaitingState && gm.IsUserTurn && gm.ActiveUnit.OwnerUserOid == g;
 		Until(() =>
 		{
-			GameManager.GameState state = (GameManager.GameState)gm.CurrentState;
-			if (state == GameManager.GameState.UserTurnState && gm.ActiveUnit.OwnerUserOid == run.UserOid)
+			if ((GameManager.GameState)gm.CurrentState == GameManager.GameState.UserTurnState && gm.ActiveUnit.OwnerUserOid == run.UserOid)
 				run.Do("wait 1", "drag Walls 0 -200");
-			else if (state == GameManager.GameState.WaitingState && gm.IsUserTurn && gm.ActiveUnit.OwnerUserOid == g && !shots.Contains(g))
+			else if (guestsTurn() && !shots.Contains(g))
 			{
-				// The guest's shot as its game sends it at the end of its move: the direction, then
-				// the team's HP and SP.
-				int[] sp = EntityManager.UserUnitList.Select(u => u.SP).ToArray();
-				RoomJsonReplay shot = new RoomJsonReplay { userOid = g, shootDirection = new Vector2Serialize(Vector3.up), hp = Unit.UserHP, sp = sp };
-				guest.SendJson(RoomJsonDataType.RoomJsonData_GameReplay_ToHost, shot, run.UserOid);
-				guest.SendJson(RoomJsonDataType.RoomJsonData_GameAttackEndData, new RoomJsonAttackEndData { hp = Unit.UserHP, sp = sp }, run.UserOid);
-				guest.SendJson(RoomJsonDataType.RoomJsonData_GameNetworkUserStatus, killed, run.UserOid);
+				guestShoots();
 				shots.Add(g);
 			}
 			for (RoomJson json = guest.TakeJson(); json != null; json = guest.TakeJson())
@@ -261,6 +265,48 @@ public class MultiTests
 		});
 		Assert.Equal(run.UserOid, shots[0]);
 		Assert.Equal(2, gm.ConnectedUserCount);
+
+		if (thenTheTeamFalls)
+		{
+			// The guest shoots on its turns, answers each shot it sees, and a turn's check that finds
+			// the team down with its wait for the host's revive; the game server's word to the room is kept.
+			RoomJsonDataReady waits = new RoomJsonDataReady { userOid = g, code = (int)NetworkUser.NetworkUserStatusCode.ReviveStatus };
+			List<RoomJson> told = new List<RoomJson>();
+			bool shot = true;
+			Func<bool> answer = () =>
+			{
+				if (guestsTurn() && !shot)
+					guestShoots();
+				shot = guestsTurn();
+				for (RoomJson json = guest.TakeJson(); json != null; json = guest.TakeJson())
+				{
+					if (json.type == RoomJsonDataType.RoomJsonData_GameReplay || json.type == RoomJsonDataType.RoomJsonData_GameShootingMobUnit)
+						guest.SendJson(RoomJsonDataType.RoomJsonData_GameNetworkUserStatus, killed, run.UserOid);
+					if (json.type == RoomJsonDataType.RoomJsonData_GameCheckCompleteTurn && JsonHelper.DeserializeObjectWithCompression<RoomJsonCheckTurnData>(json.data).hp <= 0)
+						guest.SendJson(RoomJsonDataType.RoomJsonData_GameNetworkUserStatus, waits, run.UserOid);
+					told.Add(json);
+				}
+				return false;
+			};
+			// The team falls on a host's turn twice: the host pays, and the guest is told to revive
+			// with it and the turns go on; then the host gives up, and the guest's game ends with a fail.
+			foreach (bool pays in new[] { true, false })
+			{
+				Until(() => answer() || (GameManager.GameState)gm.CurrentState == GameManager.GameState.UserTurnState && gm.ActiveUnit.OwnerUserOid == run.UserOid);
+				run.Do("wait 1");
+				Unit.UserHP = 0;
+				EntityManager.ClearGameItem();
+				run.Do("drag Walls 0 -200");
+				Until(() => answer() || GameRun.Shows("ui_popup_game_revive"));
+				run.Do("tap ui_popup_game_revive/" + (pays ? "OnPopupOk" : "OnPopupCancel"));
+				RoomJsonDataType word = pays ? RoomJsonDataType.RoomJsonData_GameRevive : RoomJsonDataType.RoomJsonData_GameEnd;
+				Until(() => answer() || told.Any(j => j.type == word) && (!pays || Unit.UserHP == Unit.UserMaxHP));
+			}
+			Assert.Equal(1, JsonHelper.DeserializeObjectWithCompression<RoomJsonDataGameEnd>(told.Last(j => j.type == RoomJsonDataType.RoomJsonData_GameEnd).data).exitType);
+			Assert.True(run.UntilScene("MainGNB"));
+			Assert.Empty(EngineLoop.Errors);
+			return;
+		}
 
 		// Emoji both ways: the guest's shows over its unit, the host's reaches the guest.
 		guest.SendJson(RoomJsonDataType.RoomJsonData_EmojiMessage, new RoomJsonEmojiMessage { userOid = g, emojiId = 2 });
