@@ -175,59 +175,7 @@ public class UIEmblemInfo : UIGNBLayer
                     unitSlot.SetUserCharacter(EmblemUnitList[index][i], true);
 
 
-                    UISprite frameSprite = unitSlot.transform.FindChild("ui_slot_frame").GetComponent<UISprite>();
-
-                    UITexture unitSprite = frameSprite.transform.FindChild("ui_unit_icon").GetComponent<UITexture>();
-                    unitSprite.enabled = true;
-
-                    //Check Unit Has
-                    ApiCollectionData collection = Singleton<DataManager>.Instance.collectionList
-                        .Where(a => a.unit_table_index == unitSlot.userCharacter.char_id)
-                        .SingleOrDefault();
-
-                    // Only units in the collection can be clicked. Tap and long press both open
-                    // the unit detail.
-                    if (collection != null)
-                    {
-                        unitSlot.isActived = true;
-                        unitSlot.onClick = OnClickUnitSlot;
-                        unitSlot.onLongClick = OnClickUnitSlot;
-
-                        switch (collection.unit_state)
-                        {
-                            case CollectionState.Experience:
-                                // 도감에만 있음을 의미
-                                unitSprite.color = new Color(0.5f, 0.5f, 0.5f);
-                                frameSprite.type = UIBasicSprite.Type.Sliced;
-                                frameSprite.spriteName = "btn_frame";
-                                frameSprite.SetDimensions(128, 128);
-                                break;
-                            case CollectionState.Get:
-                                // default, 육성 가능한 유닛
-                                unitSprite.color = new Color(1f, 1f, 1f);
-                                frameSprite.spriteName = "unit book_frame";
-                                frameSprite.MakePixelPerfect();
-                                break;
-                        }
-                    }
-                    else
-                    {
-                        unitSprite.color = new Color(0.5f, 0.5f, 0.5f);
-                        unitSprite.enabled = false;
-
-                        unitSlot.isActived = false;
-                        unitSlot.onClick = null;
-                        unitSlot.onLongClick = null;
-
-                        frameSprite.spriteName = "unit book_none";
-                        frameSprite.color = Color.white;
-                        frameSprite.MakePixelPerfect();
-
-                        unitSlot.transform.FindChild("ui_slot_frame/ui_info_bar/value").GetComponent<UILabel>().color = Color.gray;
-                    }
-
-                    UISprite permissionSprite = frameSprite.transform.FindChild("ui_grade").GetComponent<UISprite>();
-                    permissionSprite.enabled = false;
+                    ShowCollectionState(unitSlot);
                 }
                 else
                     break;
@@ -267,7 +215,67 @@ public class UIEmblemInfo : UIGNBLayer
         }
     }
 
-    void OnClickUnitSlot(UIUnitSlot item)
+    /// <summary>
+    /// Marks a unit slot by the user's collection; the unit book marks its slots the same way.
+    /// </summary>
+    public static void ShowCollectionState(UIUnitSlot unitSlot)
+    {
+        UISprite frameSprite = unitSlot.transform.FindChild("ui_slot_frame").GetComponent<UISprite>();
+
+        UITexture unitSprite = frameSprite.transform.FindChild("ui_unit_icon").GetComponent<UITexture>();
+        unitSprite.enabled = true;
+
+        //Check Unit Has
+        ApiCollectionData collection = Singleton<DataManager>.Instance.collectionList
+            .Where(a => a.unit_table_index == unitSlot.userCharacter.char_id)
+            .SingleOrDefault();
+
+        // Only units in the collection can be clicked. Tap and long press both open
+        // the unit detail.
+        if (collection != null)
+        {
+            unitSlot.isActived = true;
+            unitSlot.onClick = OnClickUnitSlot;
+            unitSlot.onLongClick = OnClickUnitSlot;
+
+            switch (collection.unit_state)
+            {
+                case CollectionState.Experience:
+                    // 도감에만 있음을 의미
+                    unitSprite.color = new Color(0.5f, 0.5f, 0.5f);
+                    frameSprite.type = UIBasicSprite.Type.Sliced;
+                    frameSprite.spriteName = "btn_frame";
+                    frameSprite.SetDimensions(128, 128);
+                    break;
+                case CollectionState.Get:
+                    // default, 육성 가능한 유닛
+                    unitSprite.color = new Color(1f, 1f, 1f);
+                    frameSprite.spriteName = "unit book_frame";
+                    frameSprite.MakePixelPerfect();
+                    break;
+            }
+        }
+        else
+        {
+            unitSprite.color = new Color(0.5f, 0.5f, 0.5f);
+            unitSprite.enabled = false;
+
+            unitSlot.isActived = false;
+            unitSlot.onClick = null;
+            unitSlot.onLongClick = null;
+
+            frameSprite.spriteName = "unit book_none";
+            frameSprite.color = Color.white;
+            frameSprite.MakePixelPerfect();
+
+            unitSlot.transform.FindChild("ui_slot_frame/ui_info_bar/value").GetComponent<UILabel>().color = Color.gray;
+        }
+
+        UISprite permissionSprite = frameSprite.transform.FindChild("ui_grade").GetComponent<UISprite>();
+        permissionSprite.enabled = false;
+    }
+
+    static void OnClickUnitSlot(UIUnitSlot item)
     {
         Singleton<FGSoundManager>.Instance.PlayEFT(FGSoundDefine.UI_BUTTONTOUCH);
 

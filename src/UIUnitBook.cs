@@ -33,19 +33,17 @@ public class UIUnitBook : UIGNBLayer
 
 	void LoadBookList()
 	{
-		UnitSortElement sortElement = UIPopupUnitSort.SortElementBitMask;
 		bookList.Clear();
 		foreach (ExCharacterData data in Singleton<DataManager>.Instance.GetExCharacterList())
 		{
-			// CharacterElement FIRE (1) to DARK (5) is the bit 1 << n of UnitSortElement.
-			if (data.collection_visible == 0 || ((sortElement & UnitSortElement.ALL) == 0 && (sortElement & (UnitSortElement)(1 << (int)data.element)) == 0))
+			if (data.collection_visible == 0)
 				continue;
 
 			UserCharacter character = new UserCharacter(data);
-			character.SetCollectionState();
 			character.level = 1;
 			bookList.Add(character);
 		}
+		bookList = UIUnitList.GetFilterElementList(bookList, UIPopupUnitSort.SortElementBitMask);
 
 		switch (UIPopupUnitSort.SortMode)
 		{
@@ -75,58 +73,8 @@ public class UIUnitBook : UIGNBLayer
 		unitSlot.infoType = UIUnitSlot.InfoType.No;
 		unitSlot.SetUserCharacter(bookList[index], true);
 
-		UISprite frameSprite = unitSlot.transform.FindChild("ui_slot_frame").GetComponent<UISprite>();
-		UITexture unitSprite = frameSprite.transform.FindChild("ui_unit_icon").GetComponent<UITexture>();
-		unitSprite.enabled = true;
-
-		// Only units in the collection can be clicked, as on the emblem screen.
-		ApiCollectionData collection = unitSlot.userCharacter.collection;
-		if (collection != null)
-		{
-			unitSlot.isActived = true;
-			unitSlot.onClick = OnClickUnitSlot;
-			unitSlot.onLongClick = OnClickUnitSlot;
-
-			switch (collection.unit_state)
-			{
-				case CollectionState.Experience:
-					unitSprite.color = new Color(0.5f, 0.5f, 0.5f);
-					frameSprite.type = UIBasicSprite.Type.Sliced;
-					frameSprite.spriteName = "btn_frame";
-					frameSprite.SetDimensions(128, 128);
-					break;
-				case CollectionState.Get:
-					unitSprite.color = new Color(1f, 1f, 1f);
-					frameSprite.spriteName = "unit book_frame";
-					frameSprite.MakePixelPerfect();
-					break;
-			}
-		}
-		else
-		{
-			unitSprite.color = new Color(0.5f, 0.5f, 0.5f);
-			unitSprite.enabled = false;
-
-			unitSlot.isActived = false;
-			unitSlot.onClick = null;
-			unitSlot.onLongClick = null;
-
-			frameSprite.spriteName = "unit book_none";
-			frameSprite.color = Color.white;
-			frameSprite.MakePixelPerfect();
-
-			unitSlot.transform.FindChild("ui_slot_frame/ui_info_bar/value").GetComponent<UILabel>().color = Color.gray;
-		}
-
-		frameSprite.transform.FindChild("ui_grade").GetComponent<UISprite>().enabled = false;
+		UIEmblemInfo.ShowCollectionState(unitSlot);
 		return reuseCell;
-	}
-
-	void OnClickUnitSlot(UIUnitSlot item)
-	{
-		Singleton<FGSoundManager>.Instance.PlayEFT(FGSoundDefine.UI_BUTTONTOUCH);
-
-		item.ShowUnitDetail(false);
 	}
 
 	void OnClickButtonSort()

@@ -375,7 +375,7 @@ public class UIUnitList : UIGNBLayer
 		ui_sort_name.text = text;
 	}
 
-	protected List<UserCharacter> GetFilterElementList(List<UserCharacter> unitList, UnitSortElement sortElement)
+	public static List<UserCharacter> GetFilterElementList(List<UserCharacter> unitList, UnitSortElement sortElement)
 	{
 		const UnitSortElement elementAll = UnitSortElement.FIRE 
 									 | UnitSortElement.WATER 
