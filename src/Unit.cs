@@ -348,7 +348,8 @@ public class Unit : Entity
 	}
 
 	/// <summary>
-	/// A user unit heals the team by a percent of the team's maximum; a mob heals itself.
+	/// A user unit heals the team by a percent of the team's maximum; a mob heals itself. The number
+	/// shown is what was regained, up to the maximum.
 	/// </summary>
 	IEnumerator RecoveryHPWithDelay(float percent, float delay) {
 		if (delay > 0f) {
@@ -356,10 +357,10 @@ public class Unit : Entity
 		}
 		int amount;
 		if (IsUser) {
-			amount = Mathf.CeilToInt(UserMaxHP * percent * 0.01f);
-			UserHP = Mathf.Min(UserHP + amount, UserMaxHP);
+			amount = Mathf.Min(Mathf.CeilToInt(UserMaxHP * percent * 0.01f), UserMaxHP - UserHP);
+			UserHP += amount;
 		} else {
-			amount = Mathf.CeilToInt(hpMax * percent * 0.01f);
+			amount = Mathf.Min(Mathf.CeilToInt(hpMax * percent * 0.01f), hpMax - hp);
 			SetHP(hp + amount);
 		}
 		ShowRecovery(amount);

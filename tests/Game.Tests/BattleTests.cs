@@ -221,6 +221,23 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void HealShowsWhatTheTeamGotBack()
+	{
+		IntoBattle("Heal");
+		Unit shooter = Game.ActiveUnit, mob = NearestMob(shooter);
+		Unit.UserHP = Unit.UserMaxHP / 2;
+		int hp = Unit.UserHP, errors = EngineLoop.Errors.Count;
+		GameItem kit = EntityManager.CreateGameItem(DataManager.Instance.GetGameItemDataById(1));
+		kit.CenterPosition = (shooter.CenterPosition + mob.CenterPosition) / 2;
+		Pull(shooter, mob.CenterPosition, 2f);
+		Assert.True(EngineLoop.RunUntil(() => Unit.UserHP > hp, 10f));
+		// The med kit's full heal stops at the maximum, and the number over the unit is what came back.
+		Assert.Equal(Unit.UserMaxHP, Unit.UserHP);
+		Assert.Equal("+" + (Unit.UserMaxHP - hp), GameRun.Find<UILabel>("UI FX/FX@Recovery/target").text);
+		Assert.Equal(errors, EngineLoop.Errors.Count);
+	}
+
+	[Fact]
 	public void CollisionsHitKnockAndBounceOffTheWalls()
 	{
 		IntoBattle("Bump");
