@@ -230,17 +230,17 @@ namespace GameServerStub
 			return reward;
 		}
 
-		/// <summary>
-		/// Ends a cleared game: rank from the turns, user and unit experience from the stage (the
-		/// MVP twice), gold for the stamina, friend points for the helper, and the units the mobs
-		/// dropped, the clear loot (rank loot on S) and the lucky bonus.
-		/// </summary>
 		/// <summary>The units the tutorial's stage also gives, those its lobby lessons point at:
 		/// character and level (a unit at its cap to over-level, one below its last level to raise,
 		/// materials to enchant and evolve).</summary>
 		static readonly int[,] TutorialUnits = { { 100110001, 29 }, { 100110002, 25 }, { 100320004, 1 }, { 100320004, 1 },
 			{ 100110001, 1 }, { 100910001, 1 }, { 100910001, 1 }, { 100910001, 1 }, { 100920002, 1 } };
 
+		/// <summary>
+		/// Ends a cleared game: rank from the turns, user and unit experience from the stage (the
+		/// MVP twice), gold for the stamina, friend points for the helper, and the units the mobs
+		/// dropped, the clear loot (rank loot on S) and the lucky bonus.
+		/// </summary>
 		JObject GameEnd(Call c, GameRun run)
 		{
 			Account acc = c.User;
