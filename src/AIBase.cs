@@ -78,13 +78,13 @@ public class AIBase : MonoBehaviour {
 			float r1 = angle + UnityEngine.Random.Range(10f, 20f);
 			float r2 = angle + UnityEngine.Random.Range(-10f, -20f);
 
-			// Mathf.Sin and Cos take radians while angle is in degrees, so r1 and r2 are used here
-			// as radian values.
-			float y = Vector3.up.y * Mathf.Sin(r1);
-			float x = Vector3.up.y * Mathf.Cos(r1);
+			// Mathf.Sin and Cos take radians while angle is in degrees, so r1 and r2 are converted
+			// to radians here.
+			float y = Vector3.up.y * Mathf.Sin(r1 * Mathf.Deg2Rad);
+			float x = Vector3.up.y * Mathf.Cos(r1 * Mathf.Deg2Rad);
 			Vector3 v1 = new Vector3(y, x , 0);
-			y = Vector3.up.y * Mathf.Sin(r2);
-			x = Vector3.up.y * Mathf.Cos(r2);
+			y = Vector3.up.y * Mathf.Sin(r2 * Mathf.Deg2Rad);
+			x = Vector3.up.y * Mathf.Cos(r2 * Mathf.Deg2Rad);
 			Vector3 v2 = new Vector3(y, x , 0);
 
 			owner.unitSelector .ShowEnemyArrowAnimation (direction, v1, v2);
