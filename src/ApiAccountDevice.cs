@@ -56,6 +56,8 @@ public class ApiAccountDevice
 				lang_code = LanguageType.lang_jp;
 				break;
 			case SystemLanguage.Chinese:
+			case SystemLanguage.ChineseSimplified:
+			case SystemLanguage.ChineseTraditional:
 				lang_code = LanguageType.lang_cn;
 				break;
 			default:

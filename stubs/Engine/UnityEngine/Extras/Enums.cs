@@ -8,7 +8,9 @@ namespace UnityEngine
         Chinese = 6,
         English = 10,
         Japanese = 22,
-        Korean = 23
+        Korean = 23,
+        ChineseSimplified = 40,
+        ChineseTraditional = 41
     }
 
     public enum RuntimePlatform
