@@ -292,7 +292,7 @@ public class ApiUserInfo
 				{
 					// When the cap is reached, addEnergyValue is cut to the units actually
 					// granted, so the check time advances only by those intervals.
-					addEnergyValue -= exportUserRank.max_bc - (int)last_energy;
+					addEnergyValue -= (int)last_energy - exportUserRank.max_bc;
 					last_energy = (ObscuredInt)exportUserRank.max_bc;
 				}
 				// Advances from the old check time rather than from now, so time past the last
