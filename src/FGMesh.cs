@@ -24,7 +24,7 @@ public class FGMesh : MonoBehaviour
         {
             for (int x = 0; x <= horizontalCount; x++)
             {
-                vertices[v * x] = new Vector3(w + gapWidth * v, h + gapHeight * x);
+                vertices[v * (horizontalCount + 1) + x] = new Vector3(-w + gapWidth * v, -h + gapHeight * x);
             }
         }
 
@@ -36,18 +36,24 @@ public class FGMesh : MonoBehaviour
         {
             for (int x = 0; x <= horizontalCount; x++)
             {
-                uv[v * x] = new Vector2(v * gapWidthUV, x * gapHeightUV);
+                uv[v * (horizontalCount + 1) + x] = new Vector2(v * gapWidthUV, x * gapHeightUV);
             }
         }
 
-        int[] triangles = new int[verticalCount * horizontalCount * 2];
+        int[] triangles = new int[verticalCount * horizontalCount * 6];
         for (int v = 0; v < verticalCount; v++)
         {
             for (int x = 0; x < horizontalCount; x++)
             {
-                triangles[v * 3] = v + x;
-                triangles[v * 3 + 1] = v + verticalCount + x;
-                triangles[v * 3 + 2] = v + verticalCount + 1 + x;
+                int t = (v * horizontalCount + x) * 6;
+                int a = v * (horizontalCount + 1) + x;
+                int c = a + horizontalCount + 1;
+                triangles[t] = a;
+                triangles[t + 1] = a + 1;
+                triangles[t + 2] = c;
+                triangles[t + 3] = c;
+                triangles[t + 4] = a + 1;
+                triangles[t + 5] = c + 1;
             }
         }
 
