@@ -113,11 +113,11 @@ public class FGMeshPlane : MonoBehaviour
         }
 
         // set local masses for point "flapping" effect
-        for (int j = 14; j < 21; j++)
+        for (int j = 14; j < Mathf.Min(21, numCols); j++)
             for (int i = 11; i < 12; i++)
                 morphing.SetMass(this.GetIndex(i, j), 50f);
 
-        for (int j = 13; j < 21; j++)
+        for (int j = 13; j < Mathf.Min(21, numCols); j++)
             for (int i = 12; i < 13; i++)
                 morphing.SetMass(this.GetIndex(i, j), 80f);
 
