@@ -256,6 +256,7 @@ public class FXManager : Singleton<FXManager>
 
         // The list move comes before SetActive(true), which also resets currentTime so a reused FX
         // gets its full lifetime.
+        if (fx == null) return null;
         AddEnabledFXData(fx);
         fx.SetActive(true);
 
@@ -280,6 +281,7 @@ public class FXManager : Singleton<FXManager>
             fx = deadFXList[0];
         }
 
+        if (fx == null) return null;
         AddEnabledFXData(fx);
 
         //// FX 위치 설정
