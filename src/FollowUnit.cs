@@ -38,7 +38,7 @@ public class FollowUnit : MonoBehaviour
 	        switch (followType)
 	        {
 	            case FollowType.FollowTypeWorldToWorld:
-	                transform.position = targetUnit.CenterPosition;
+	                transform.position = targetUnit.CenterPosition + offset;
 	                break;
 	
 	            case FollowType.FollowTypeWorldToUI:
