@@ -108,6 +108,10 @@ public class GameBuff : MonoBehaviour
         {
             bonusState.hpMaxPercent += statusValue;
         }
+        if (Type == GameStatusEffectType.HpDown)
+        {
+            bonusState.hpMaxPercent -= statusValue;
+        }
         if (Type == GameStatusEffectType.DamageFixed)
         {
             bonusState.hpDamageFixed += statusValue;
