@@ -194,10 +194,11 @@ public class GameEventManager : Singleton<GameEventManager>
 
 				if (d != null)
 				{
-					// A multicast delegate calls every listener in order, but only the IEnumerator
-					// returned by the last one is run as a coroutine. The other listeners run only
-					// up to their first yield.
-					Singleton<GameEventManager>.Instance.StartCoroutine(d(baseEvent));
+					// Each listener in the chain gets its own IEnumerator, and each one is run as a coroutine.
+					foreach (GameEventDelegate single in d.GetInvocationList())
+					{
+						Singleton<GameEventManager>.Instance.StartCoroutine(single(baseEvent));
+					}
 				}
 			}
 		}
