@@ -49,7 +49,7 @@ public class GameItem : Entity {
 	
 	public void AddSprite(string spriteName)
 	{
-		GameObject.Destroy(this.GetComponent<SpriteRenderer>());
+		GameObject.DestroyImmediate(this.GetComponent<SpriteRenderer>());
 		
 		Sprite sprite = Resources.Load<Sprite>("Character/" + spriteName);
 		SpriteRenderer spriteRenderer = this.gameObject.AddComponent<SpriteRenderer>();
