@@ -817,7 +817,7 @@ public partial class GameManager : StateMachineBase
         newDisconnectedUserList = new List<long>();
         for (int i = 0; i < EntityManager.UserUnitList.Count; i++)
         {
-            bool connected = false;
+            bool connected = EntityManager.UserUnitList[i].OwnerUserOid == HostUserOid;
             for (int j = 0; j < connectedNetworkUserList.Count; j++)
             {
                 if (EntityManager.UserUnitList[i].OwnerUserOid == HostUserOid || EntityManager.UserUnitList[i].OwnerUserOid == connectedNetworkUserList[j].UserOid)
