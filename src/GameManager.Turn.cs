@@ -982,6 +982,7 @@ public partial class GameManager
 		feedback.userOid = MyUserOid;
 		feedback.turn = data.currentTurn;
 		feedback.userMaxHP = Unit.UserMaxHP;
+		feedback.list.Clear();
 		
 		for(int i=0; i<EntityManager.UserUnitList.Count; i++)
 		{
