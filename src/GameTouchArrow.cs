@@ -28,8 +28,8 @@ public class GameTouchArrow : MonoBehaviour {
 		// The child named "object" marks the arrow tip used for clipping against the walls.
 		arrowPoint = mainArrowSprite.gameObject.FindChildGameObject ("object");
 		GameObject wallsRoot = GameObject.Find ("Walls");
-		walls = new Wall[4];
-		// Expects a "Walls" object with no more than four Wall children, one per array slot.
+		walls = new Wall[wallsRoot.transform.childCount];
+		// One array slot per Wall child of the "Walls" object.
 		for (int i = 0; i < wallsRoot.transform.childCount; i++) {
 			walls[i] = wallsRoot.transform.GetChild(i).GetComponent<Wall>();
 		}
