@@ -1062,7 +1062,7 @@ public class MVPUIManager : StateMachineBase {
         UIProgressBar progress = friendObj.FindChild ("ui_friend_point").GetComponent<UIProgressBar>();
         // Someone who is not yet a friend gets a request button. An existing friend gets a
         // relationship bar instead.
-        if (dataManager.GetUserFriend (mulitroom.Oid) == null) {
+        if (dataManager.GetUserFriend (friendCharacter.UserUnit.user_oid) == null) {
             // 등록하기 버튼 event bind
             btnYes.gameObject.SetActive (true);
             progress.gameObject.SetActive (false);
@@ -1096,9 +1096,9 @@ public class MVPUIManager : StateMachineBase {
             btnYes.gameObject.SetActive (false);
             progress.gameObject.SetActive (true);
             // Points map to the bar at 100 per full bar: 45 points give 0.45.
-            progress.value = dataManager.GetUserFriend (mulitroom.Oid).rspoint/100f;
+            progress.value = dataManager.GetUserFriend (friendCharacter.UserUnit.user_oid).rspoint/100f;
             for (int i = 0; i < dataManager.RelationshipReward.li_relationship.Length; i++) {
-                if (dataManager.RelationshipReward.li_relationship [i].friend_oid == mulitroom.Oid) {
+                if (dataManager.RelationshipReward.li_relationship [i].friend_oid == friendCharacter.UserUnit.user_oid) {
                     // A bar already full shows success and the reward mark at once. Otherwise it
                     // tweens to the new points after 1s and shows success only if it reaches 1.
                     if (progress.value != 1f) {
