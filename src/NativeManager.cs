@@ -21,9 +21,9 @@ public struct NativeMessage
     /// </summary>
     public NativeMessage(string strParam)
     {
-        // Host messages are "type#param1#param2#data"; an extra '#' inside data gives more than
-        // four parts, so the whole message falls to the default below.
-        string[] splitparam = strParam.Split('#');
+        // Host messages are "type#param1#param2#data"; the split stops at four parts, so any
+        // '#' inside data stays part of data.
+        string[] splitparam = strParam.Split(new char[] { '#' }, 4);
 
         // Only an exact four-part split is parsed; Int32.Parse still throws on a non-numeric
         // field, so a malformed number is not caught here.
@@ -343,14 +343,15 @@ public class NativeManager : Singleton<NativeManager>
 
     public void OnEventMessage(NativeMessage eventParam)
     {
-        // Indexed loop over the live list; a listener that removes itself during dispatch shifts
-        // the list and can cause the next listener to be skipped.
-        for (int i=0;i< messageList.Count; i++)
+        // Indexed loop over a copy of the list, so a listener that removes itself during dispatch
+        // does not shift the remaining listeners.
+        NativeMessageDelegate[] listeners = messageList.ToArray();
+        for (int i=0;i< listeners.Length; i++)
         {
             // Null entries are skipped rather than removed.
-            if (messageList[i] != null)
+            if (listeners[i] != null)
             {
-                messageList[i](eventParam);
+                listeners[i](eventParam);
             }
         }
     }
