@@ -149,8 +149,8 @@ public abstract class Skill : MonoBehaviour {
 			}
 		}
 		else if (GetScopeType() == SkillScopeType.DIAMOND) {
-			float x = Mathf.Cos(45.0f) * (targetUnit.CenterPosition.x - transform.position.x) - Mathf.Sin(45.0f) * (targetUnit.CenterPosition.y - transform.position.y) + transform.position.y;
-			float y = Mathf.Sin(45.0f) * (targetUnit.CenterPosition.x - transform.position.x) - Mathf.Cos(45.0f) * (targetUnit.CenterPosition.y - transform.position.y) + transform.position.y;
+			float x = Mathf.Cos(45.0f * Mathf.Deg2Rad) * (targetUnit.CenterPosition.x - transform.position.x) - Mathf.Sin(45.0f * Mathf.Deg2Rad) * (targetUnit.CenterPosition.y - transform.position.y) + transform.position.x;
+			float y = Mathf.Sin(45.0f * Mathf.Deg2Rad) * (targetUnit.CenterPosition.x - transform.position.x) + Mathf.Cos(45.0f * Mathf.Deg2Rad) * (targetUnit.CenterPosition.y - transform.position.y) + transform.position.y;
 			
 			if (x >= transform.position.x - GetSize() - targetUnit.Radius) {
 				if (x <= transform.position.x + GetSize() + targetUnit.Radius) {
