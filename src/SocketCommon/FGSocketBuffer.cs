@@ -829,6 +829,11 @@ public class FGSocketBuffer {
 		Array.Clear( tmpbuf, 0, receivebytessize );
 		Array.Copy( this.GetBuffer(), iRet, tmpbuf, 0, receivebytessize ); 
 		iRet = AddReadBufferIndex( receivebytessize );
+		if ( tmpbuf != _outEle ) {
+			_outEle = new byte[ receivebytessize ];
+			Array.Copy( tmpbuf, 0, _outEle, 0, receivebytessize );
+			RawPacketManager.GetInstance().PutTempBuffer( tmpbuf );
+		}
 		return iRet;
 	}
 
