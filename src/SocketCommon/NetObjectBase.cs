@@ -82,6 +82,9 @@ namespace SocketCommon
                     IAsyncResult _ret = socketHandle.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, out _error, callback, state);
 
                 }
+
+                if (_error != SocketError.Success)
+                    throw new SocketException((int)_error);
             }
             catch (SocketException e)
             {
