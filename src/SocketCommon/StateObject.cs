@@ -137,6 +137,13 @@ namespace SocketCommon
             // state without progress
             if ((SocketState)CurrentState == SocketState.State_Default)
             {
+                if (receivesize > 0 && receivesize < sizeof(UInt16))
+                {
+                    // length field not complete yet, wait for the rest
+                    this.currentbuffersize = receivesize;
+                    this.CurrentState = (uint)SocketState.State_ReceiveProgress;
+                    return receivesize;
+                }
                 UInt16 packetsize = BitConverter.ToUInt16(buffer, 0); // only socket header pick
                 CheckPacketSize(packetsize);
 
