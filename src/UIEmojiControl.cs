@@ -337,6 +337,10 @@ public class UIEmojiControl : MonoBehaviour
 				Destroy( emojiSlotItem );
 			} ) );
 		}
+		else
+		{
+			StartCoroutine( EmojiSlotCloseCheck( emojiSlotItem ) );
+		}
 	}
 
 	IEnumerator EmojiSlotCloseCheck( GameObject emojiSlotitem )
