@@ -281,6 +281,11 @@ public class UIEvolutionUpgrade : UIGNBLayer
 				// Looks up the evolution entry by the base unit's evolution_id, and then the
 				// character it evolves into.
 				this.exportEvolution = this.dataManager.GetUnitEvolution(baseUnit.userCharacter.Origin.evolution_id);
+				if(this.exportEvolution == null)
+				{
+					ApplyMaterialData();
+					return;
+				}
 				this.exCharacterData = this.dataManager.GetExportCharacter(exportEvolution.evo_unit_id);
 
 				// Builds a preview of the evolved unit that keeps the base unit's luck, boosts and
