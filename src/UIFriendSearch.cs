@@ -58,10 +58,14 @@ public class UIFriendSearch : UIGNBLayer
 				string uiID = searchPopup.transform.FindChild("bg/toucharea/label").GetComponent<UILabel>().text;
 				if (uiID != null && uiID != string.Empty)
 				{
-					// The entered label text is parsed as a whole number and throws on anything
-					// int.Parse cannot read.
-					int seachOid = int.Parse(uiID);
-					if (seachOid == (long)Singleton<AppManager>.Instance.userInfo.user_oid)
+					// The entered label text is parsed as a whole number; anything that cannot be
+					// read as one is shown as no match.
+					long seachOid;
+					if (!long.TryParse(uiID, out seachOid))
+					{
+						FriendNoMatchPopup();
+					}
+					else if (seachOid == (long)Singleton<AppManager>.Instance.userInfo.user_oid)
 					{
 						SearchTrue = false;
 					}

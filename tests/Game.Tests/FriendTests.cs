@@ -81,7 +81,7 @@ public class FriendTests
 		Assert.True(GameRun.Shows("ui_popup_friend_search"));
 		Assert.False(GameRun.Shows("ui_popup_simplemessage"));
 
-		foreach (string id in new[] { "9999999", "99999999", "" })
+		foreach (string id in new[] { "9999999", "99999999", "", "12ab" })
 		{
 			run.Do("type ui_popup_friend_search/bg/toucharea " + id, "tap ui_popup_friend_search/OnPopupOk");
 			Assert.Equal(Text("text_friend_id_no_match"), Label("ui_popup_simplemessage/popupText"));
