@@ -38,6 +38,8 @@ public class UIGNBGacha : UIGNBLayer
 
     // 우정포인트 횟수
     int currnt_multi_friend_gacha;
+    // Set once the event list has been refreshed for an event outside its window.
+    bool eventListRefreshed;
     int current_primium_gacha;
 
     public enum GachaType
@@ -175,10 +177,14 @@ public class UIGNBGacha : UIGNBLayer
                 else
                 {
                     // The first event outside its window stops the loop and refreshes the event
-                    // list from the server, which calls this method again on success; events after
-                    // it are not applied on this pass.
-                    EventGachaInit();
-                    return;
+                    // list from the server once, which calls this method again on success; later
+                    // passes skip such events.
+                    if (!eventListRefreshed)
+                    {
+                        eventListRefreshed = true;
+                        EventGachaInit();
+                        return;
+                    }
                 }
             }
         }
