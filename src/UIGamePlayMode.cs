@@ -446,8 +446,9 @@ public class UIGamePlayMode : UIGNBLayer
 
 		// The banner stays hidden until the texture arrives without error; a failed download
 		// leaves it hidden while SelectedEventDungeon stays set.
-		Singleton<AppManager>.Instance.LoadFromCacheOrDownload (dataManager.SelectedEventDungeon.resource_url, (_www) => {
-			if (string.IsNullOrEmpty (_www.error)) {
+		var eventDungeon = dataManager.SelectedEventDungeon;
+		Singleton<AppManager>.Instance.LoadFromCacheOrDownload (eventDungeon.resource_url, (_www) => {
+			if (string.IsNullOrEmpty (_www.error) && dataManager.SelectedEventDungeon == eventDungeon) {
 				ui_event_banner.gameObject.SetActive (true);
 				ui_event_banner.mainTexture = _www.texture;
 				ui_event_banner.MakePixelPerfect ();
