@@ -366,8 +366,9 @@ public class UIGlobalNavigation : MonoBehaviour
 			SetBattleCost(subTime);
 			if(subTime.TotalSeconds <= 0)
             {
+				timeCheckRoutine = null;
 				UserInfoDataChange();
-                break;
+                yield break;
 			}
 						
 			yield return new WaitForSeconds(1f);
@@ -950,10 +951,11 @@ public class UIGlobalNavigation : MonoBehaviour
 						StartCoroutine(LoadChangeDataList(onComplete));
 					})
 				);
+				return;
 			}
 
-			// This runs on success and also right after the error popup is shown, so after an
-			// error the list is reloaded at once and again when the popup is confirmed.
+			// This runs on success. After an error the list is reloaded when the popup is
+			// confirmed.
 			StartCoroutine(LoadChangeDataList(onComplete));
 		};
 
