@@ -62,9 +62,12 @@ public class UIMobStatus : MonoBehaviour
 		set
 		{
 			targetUnit = value;
-			// StopCoroutine with a fresh iterator does not stop the loop started earlier, so
-			// reassigning TargetUnit can leave more than one UpdatePosition running.
-			StopCoroutine(UpdatePosition());
+			// Stop the loop started for the previous target so only one UpdatePosition runs.
+			if(positionRoutine != null)
+			{
+				StopCoroutine(positionRoutine);
+				positionRoutine = null;
+			}
 			if(targetUnit != null)
 			{
 				// Boss first, because the Element setter picks its map from the boss flag.
@@ -75,7 +78,7 @@ public class UIMobStatus : MonoBehaviour
 
 				uiUnitGameStatusEffect.Owner = targetUnit;
 
-				StartCoroutine(UpdatePosition());
+				positionRoutine = StartCoroutine(UpdatePosition());
 			}
 		}
 	}
@@ -99,6 +102,7 @@ public class UIMobStatus : MonoBehaviour
 	[SerializeField] private UIUnitGameStatusEffect uiUnitGameStatusEffect;
 
 	private Vector3 targetOldPosition = Vector3.zero;
+	private Coroutine positionRoutine;
 
 	public int currentTurnNumber = -1;
 
