@@ -62,7 +62,7 @@ public class UIPopupUnitSale : UIPopupBase {
 
 				// Grade value 2 or above shows the warning label once; later slots do not touch it
 				// again.
-				if(is_r_over == false && (int)slot.userCharacter.grade >= 2)
+				if(is_r_over == false && slot.userCharacter != null && (int)slot.userCharacter.grade >= 2)
 				{
 					is_r_over = true;
 					ui_r_gradeover.SetActive(true);
