@@ -160,9 +160,9 @@ public class UIQuestAct : UIGNBLayer {
 			// The saved selection wins over the new-unlock jump. The new-unlock flag is cleared as
 			// soon as it is read, so the jump happens only once.
 			if (saveList[i].id == dataManager.SelectedAreaId) {
-				indexAct = i;
+				indexAct = item.transform.GetSiblingIndex();
 			} else if (saveList[i].IsNewUnlock) {
-				indexNewUnlockAct = i;
+				indexNewUnlockAct = item.transform.GetSiblingIndex();
 				saveList[i].IsNewUnlock = false;
 			}
 		}
