@@ -89,7 +89,7 @@ public class UIRoomListItem : MonoBehaviour
 		
 		ui_unit_slot.SetUserCharacter(uc, true);
 		
-		ExStageData stageData = dataMgr.GetStageDataById(roomListInfo.stage_id);
+		ExStageData stageData = roomListInfo != null ? dataMgr.GetStageDataById(roomListInfo.stage_id) : null;
 		// The boss target is shown only when the stage exists and has a nonzero boss_unit_id.
 		// Otherwise the empty placeholder is shown.
 		if (stageData != null && stageData.boss_unit_id != 0)
