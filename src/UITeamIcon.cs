@@ -116,6 +116,7 @@ public class UITeamSlotIcon : MonoBehaviour {
     //  Public Method.
     //======================================================
     public void SetTeamUnit( BattleTeam battleTeam ) {
+        this.battleTeam = battleTeam;
         if( battleTeam != null ) {
             for( int ii = 0; ii < arrUnitSlot.Length; ii++ ) {
                 arrUnitSlot[ii].SetUserCharacter( battleTeam.GetUserCharacter( ii ), true );
