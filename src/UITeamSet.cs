@@ -34,7 +34,8 @@ public class UITeamSet : MonoBehaviour
                 unitSlot.transform.localPosition = Vector3.zero;
                 unitSlot.transform.localScale = Vector3.one;
                 // Lets drags on a pooled slot scroll the list that contains it.
-                unitSlot.gameObject.AddComponent<UIDragScrollView>();
+                if (unitSlot.gameObject.GetComponent<UIDragScrollView>() == null)
+                    unitSlot.gameObject.AddComponent<UIDragScrollView>();
 
                 NGUITools.MarkParentAsChanged(unitSlot.gameObject);
 
