@@ -81,6 +81,7 @@ public class UIUnitGameStatusEffect : MonoBehaviour
             tweener.Kill();
             tweener = null;
         }
+        isPlay = false;
         sprite.spriteName = string.Empty;
     }
 
@@ -130,6 +131,7 @@ public class UIUnitGameStatusEffect : MonoBehaviour
                 // One cycle takes 1.5 s: a 0.1 wait, a 0.3 fade in, a 0.7 hold, a 0.3 fade out and
                 // a 0.1 wait. The final callback picks the next icon, so cycling goes on until no
                 // count is above zero.
+                isPlay = true;
                 tweener = new Sequence();
 
                 tweener.AppendCallback(() =>
@@ -179,6 +181,7 @@ public class UIUnitGameStatusEffect : MonoBehaviour
                 currentAnimationIconInfo = info;
                 this.sprite.gameObject.SetActive(true);
                 sprite.spriteName = currentAnimationIconInfo.spriteName;
+                isPlay = true;
                 tweener = new Sequence();
 
                 tweener.AppendCallback(() =>
