@@ -182,7 +182,8 @@ public class UIUnitList : UIGNBLayer
 			// A fresh pooled slot gets a UIDragScrollView so that dragging on a cell scrolls the
 			// list. Reused cells already carry one, so it is not added twice.
 			cell = UIUnitSlot.unitSlotPool.Get();
-			cell.gameObject.AddComponent<UIDragScrollView>();
+			if(cell.GetComponent<UIDragScrollView>() == null)
+				cell.gameObject.AddComponent<UIDragScrollView>();
 		}
 		else
 		{
