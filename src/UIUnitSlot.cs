@@ -39,6 +39,7 @@ public class UIUnitSlot : MonoBehaviour
     // Stat Info
     private GameObject ui_info_bar;
     private UILabel ui_info_type;
+    private string ui_info_type_text;
     private UILabel ui_info_value;
     private TweenColor tweenColor;
     // ADDITIONAL ICON
@@ -271,6 +272,7 @@ public class UIUnitSlot : MonoBehaviour
 
         ui_info_bar     = transFrame.FindChild ("ui_info_bar")     .gameObject;
         ui_info_type    = transFrame.FindChild ("ui_info_bar/type").GetComponent<UILabel>();
+        ui_info_type_text = ui_info_type.text;
         ui_info_value   = transFrame.FindChild ("ui_info_bar/value").GetComponent<UILabel>();
         tweenColor      = ui_info_value.GetComponent<TweenColor>();
 
@@ -558,6 +560,7 @@ public class UIUnitSlot : MonoBehaviour
 
         // Level, Class and any value not handled above fall through to the level view.
         ui_info_type.enabled = true;
+        ui_info_type.text = ui_info_type_text;
         ui_info_value.alignment = NGUIText.Alignment.Right;
         ui_info_value.text = string.Format ("{0:N0}", userCharacterData.level);
         // Non-normal characters always show MAX; normal ones show MAX when GetUnitMaxLevel is

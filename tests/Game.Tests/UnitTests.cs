@@ -56,6 +56,7 @@ public class UnitTests
 		// Level first, highest first; equal levels keep normal units before materials.
 		Assert.Equal(new[] { 5, 3 }, Listed().Take(2).Select(u => u.level));
 		Assert.Equal(CharacterType.Material, Listed().Last().char_type);
+		string caption = Text("ui_info_bar/type");
 
 		var keys = new Dictionary<UnitSortMode, Func<UserCharacter, int>>
 		{
@@ -73,6 +74,8 @@ public class UnitTests
 				Assert.Equal(by == 0 ? values.OrderBy(v => v) : values.OrderByDescending(v => v), values);
 			}
 		Assert.Equal(GameText("text_attack_type"), Text("btn_sort/name"));
+		// The last key shows the level again, under the level's caption and not the number's.
+		Assert.Equal(caption, Text("ui_info_bar/type"));
 	}
 
 	[Fact]
