@@ -69,6 +69,7 @@ public class UIUpgradeMatList : UIUnitList {
 	{
 		this.baseUnit = baseUnit;
 		matUnitList.Clear();
+		backupMatUnitList.Clear();
 		
 		savePosition  = returnPosition;
 
@@ -77,8 +78,8 @@ public class UIUpgradeMatList : UIUnitList {
             if (matList[i] != null)
             {
                 matUnitList.Add(matList[i]);
-                // Only the backup list survives a later reset, and it is never cleared here, so
-                // calling this method twice adds duplicate entries to the backup.
+                // Only the backup list survives a later reset; it is cleared above, so each call
+                // replaces the backup with the current selection.
                 backupMatUnitList.Add(matList[i]);
             }
         }
