@@ -232,7 +232,7 @@ public partial class GameManager : StateMachineBase
     }
   }
 
-  // Another version's turn and exit types; GameManager.5.cs holds the ones the code uses.
+  // Another version's turn and exit types; GameManager.Collisions.cs holds the ones the code uses.
 #if GAME_TYPES_OTHER_VERSION
   public enum GameTurnType
   {
