@@ -7,7 +7,7 @@ using Xunit;
 using GS = GameManager.GameState;
 
 /// <summary>
-/// The battle (issue 10): a stage played through GameManager's own states from the loading screen
+/// The battle: a stage played through GameManager's own states from the loading screen
 /// to its result, and the rules it rests on. The finger is fed to Input as the device gives it.
 /// </summary>
 public class BattleTests

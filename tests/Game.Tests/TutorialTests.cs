@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 13: the stories (novels), the Prologue scene and the new player's tutorial.
+/// The stories (novels), the Prologue scene and the new player's tutorial.
 /// </summary>
 public class TutorialTests : System.IDisposable
 {

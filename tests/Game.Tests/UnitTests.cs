@@ -5,7 +5,7 @@ using GameServerStub;
 using UnityEngine;
 using Xunit;
 
-/// Issues 5, 6 and 20: the unit hub's screens, driven as the player taps them.
+/// The unit hub's screens, driven as the player taps them.
 public class UnitTests
 {
 	static DataManager Data { get { return DataManager.Instance; } }
@@ -46,7 +46,7 @@ public class UnitTests
 
 	static List<UserCharacter> Listed() { return GameRun.Find<UIUnitList>("ui_unit_list").UnitListData; }
 
-	#region issue 5
+	#region List, detail, team, sale and collection
 	[Fact]
 	public void ListShowsTheUnitsAndSortsByEachKeyBothWays()
 	{
@@ -183,7 +183,7 @@ public class UnitTests
 	}
 	#endregion
 
-	#region issue 6
+	#region Growth: upgrade, evolution, mutation and over-level
 	[Fact]
 	public void UpgradeWithTwoMaterialsRaisesLevelAndExperience()
 	{
@@ -325,7 +325,7 @@ public class UnitTests
 	}
 	#endregion
 
-	#region issue 20
+	#region Unit book
 	/// The book's shown cells, in their order.
 	static UIUnitSlot[] Book()
 	{
