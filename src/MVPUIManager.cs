@@ -1048,12 +1048,10 @@ public class MVPUIManager : StateMachineBase {
         UIMainStatGage statGage = friendObj.transform.FindChild ("ui_stat_gage").GetComponent<UIMainStatGage> ();
         UISprite rewardIcon = friendObj.transform.FindChild ("reward_icon").GetComponent<UISprite> ();
 
-        MultiRoomCharacter mulitroom = null;
         // 동료 닉네임 Receive
         for (int i = 0; i < dataManager.RoomCharacterList.Length; i++) {
             if (dataManager.RoomCharacterList [i] != null && dataManager.RoomCharacterList [i].Oid == friendCharacter.UserUnit.user_oid) {
                 name.text = dataManager.RoomCharacterList [i].NickName;
-                mulitroom = dataManager.RoomCharacterList [i];
                 break;
             }
         }
