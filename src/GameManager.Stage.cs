@@ -820,7 +820,7 @@ public partial class GameManager : StateMachineBase
             bool connected = EntityManager.UserUnitList[i].OwnerUserOid == HostUserOid;
             for (int j = 0; j < connectedNetworkUserList.Count; j++)
             {
-                if (EntityManager.UserUnitList[i].OwnerUserOid == HostUserOid || EntityManager.UserUnitList[i].OwnerUserOid == connectedNetworkUserList[j].UserOid)
+                if (EntityManager.UserUnitList[i].OwnerUserOid == connectedNetworkUserList[j].UserOid)
                 {
                     connected = true;
                     break;
